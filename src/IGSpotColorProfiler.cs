@@ -5,6 +5,7 @@ namespace ImageGear.Windows.Forms
 	using System.Runtime.InteropServices;
 	using System.Reflection;
 	using System.IO;
+	using ImageGear.Core;
 
 	//This class holds all the functions that will use win32 calls to store and retrieve persistent info
 	internal class IGSpotColorProfiler

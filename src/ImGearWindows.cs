@@ -926,7 +926,7 @@ namespace ImageGear.Windows.Forms
 
 			// For bytes 01 02 03 04, little-endian gives 0x04030201 and big-endian gives
 			// 0x01020304.
-			return ((int)byteOrder == (int)IGByteOrder.IMGEAR_LITTLE_ENDIAN) ? 
+			return ((int)byteOrder == (int)IGByteOrder.LittleEndian) ? 
 				(((int)buffer[offset + 3]) << 24) |
 				(((int)buffer[offset + 2]) << 16) |
 				(((int)buffer[offset + 1]) <<  8) |

@@ -1,0 +1,48 @@
+// Stand-in for the ImageGear imaging SDK: the PDF types the library names (no PDF engine).
+using System;
+using ImageGear.Core;
+
+namespace ImageGear.Formats.PDF
+{
+	public class ImGearPDFDocument : ImGearDocument
+	{
+		internal ImGearPDFDocument() { }
+	}
+
+	public class ImGearPDFPage : ImGearVectorPage
+	{
+		internal ImGearPDFPage() { }
+
+		/// <summary>Renders the page into a raster page of that bit depth at resX x resY dots per inch.</summary>
+		public ImGearPage Rasterize(int bitDepth, int resX, int resY)
+		{
+			throw new NotImplementedException();
+		}
+	}
+
+	public enum ImGearPDFPreflightProfile
+	{
+		PDF_A_1a,
+		PDF_A_1b,
+		PDF_X_3,
+	}
+
+	/// <summary>A node of a preflight report; Records holds its child nodes, or is null.</summary>
+	public class ImGearPDFPreflightReport
+	{
+		internal ImGearPDFPreflightReport(string description, ImGearPDFPreflightReport[] records)
+		{
+			Description = description;
+			Records = records;
+		}
+
+		public string Description { get; private set; }
+		public ImGearPDFPreflightReport[] Records { get; private set; }
+	}
+}
+
+namespace ImageGear.Formats.Pdf
+{
+	// Keeps the namespace in the assembly, so "using ImageGear.Formats.Pdf;" compiles.
+	internal static class NamespaceMarker { }
+}
