@@ -521,15 +521,13 @@ namespace ImageGear.Windows.Forms
 			savingMode = (ImGearSavingModes)savingModesBox.SelectedItem;
 
 			saveOptions.Thumbnail.Enabled = thmEnableBox.Checked;
-			// Conversion mode is copied only when the thumbnail is enabled, so otherwise
-			// saveOptions keeps its default conversion mode.
 			if(saveOptions.Thumbnail.Enabled)
 			{
 				saveOptions.Thumbnail.Width  = (int)thmWidthBox.Value;
 				saveOptions.Thumbnail.Height = (int)thmHeightBox.Value;
 				saveOptions.Thumbnail.Compressed = thmCompressedBox.Checked;
-				saveOptions.ConversionMode = (ImGearRasterConversionModes)rasterConversionModeBox.SelectedItem;
 			}
+			saveOptions.ConversionMode = (ImGearRasterConversionModes)rasterConversionModeBox.SelectedItem;
 		}
 
 		private void FileTypeChanged(object sender, System.EventArgs e)

@@ -558,7 +558,7 @@ namespace ImageGear.Windows.Forms
 							((double[])parameter.Value)[i] = valueFromString;
 						}
 					}
-					catch (System.InvalidCastException)
+					catch (System.FormatException)
 					{
 						ImGearException.ThrowError(ImGearErrorCodes.TYPE_MISMATCH, "Invalid parameter value.");
 					}
@@ -597,11 +597,11 @@ namespace ImageGear.Windows.Forms
 			#region Require
 			#endregion
 
-			// The UNKNOWN entry, "All Files", reports itself as smaller than anything, so it sorts
-			// first. The rest are ordered by filter text.
-			if (ImGearFormats.UNKNOWN == ID)
+			// The UNKNOWN entry, "All Files", sorts before anything, on either side of the
+			// comparison. The rest are ordered by filter text.
+			if (ID != ((IGLoadingFormat)obj).ID && (ImGearFormats.UNKNOWN == ID || ImGearFormats.UNKNOWN == ((IGLoadingFormat)obj).ID))
 			{
-				return -1;
+				return ImGearFormats.UNKNOWN == ID ? -1 : 1;
 			}
 			return Filter.CompareTo(((IGLoadingFormat)obj).Filter);
 		}
@@ -673,11 +673,11 @@ namespace ImageGear.Windows.Forms
 			#region Require
 			#endregion
 
-			// An UNKNOWN entry sorts before every other entry, and the rest are ordered by filter
-			// text.
-			if (ImGearSavingFormats.UNKNOWN == ID)
+			// An UNKNOWN entry sorts before every other entry, on either side of the comparison,
+			// and the rest are ordered by filter text.
+			if (ID != ((IGSavingFormat)obj).ID && (ImGearSavingFormats.UNKNOWN == ID || ImGearSavingFormats.UNKNOWN == ((IGSavingFormat)obj).ID))
 			{
-				return -1;
+				return ImGearSavingFormats.UNKNOWN == ID ? -1 : 1;
 			}
 			return Filter.CompareTo(((IGSavingFormat)obj).Filter);
 		}

@@ -13,6 +13,7 @@ namespace ImageGear.Core
 		FileNotFound,
 		FileFormatInvalid,
 		MetadataNotFound,
+		PageNotFound,
 	}
 
 	public class ImGearException : Exception

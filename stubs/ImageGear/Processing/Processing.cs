@@ -100,7 +100,24 @@ namespace ImageGear.Processing
 		public static Bitmap Export(ImGearRasterPage page, ImGearRectangle sourceRect, ImGearRectangle destRect, ImGearRectangle clipRect,
 			ImGearInterpolationOptions interpolation, ImGearRGBQuad background, int ppmX, int ppmY)
 		{
-			throw new NotImplementedException();
+			Bitmap result = new Bitmap(destRect.Width, destRect.Height);
+			if (0 < ppmX && 0 < ppmY)
+				result.SetResolution(ppmX * 0.0254f, ppmY * 0.0254f);
+			using (Graphics g = Graphics.FromImage(result))
+			{
+				g.Clear(Color.FromArgb(background.Red, background.Green, background.Blue));
+				switch (interpolation.Method)
+				{
+					case ImGearInterpolations.NearestNeighbor: g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor; break;
+					case ImGearInterpolations.Bilinear: g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bilinear; break;
+					default: g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic; break;
+				}
+				g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
+				g.DrawImage(page.Bitmap,
+					new Rectangle(clipRect.Left - destRect.Left, clipRect.Top - destRect.Top, clipRect.Width, clipRect.Height),
+					new Rectangle(sourceRect.Left, sourceRect.Top, sourceRect.Width, sourceRect.Height), GraphicsUnit.Pixel);
+			}
+			return result;
 		}
 
 		/// <summary>Converts the page's pixels to colorSpace through matrix (in place).</summary>
