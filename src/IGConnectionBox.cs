@@ -57,6 +57,8 @@ namespace ImageGear.Windows.Forms
 			{
 				proxyPort.Text = remoteFile.ProxyPort.ToString();
 			}
+			useImGearWebStream.Checked = remoteFile.UseImGearWebStream;
+			useWebResponseStream.Checked = !remoteFile.UseImGearWebStream;
 		}
 
 		// Clean up any resources being used.
@@ -312,8 +314,6 @@ namespace ImageGear.Windows.Forms
 			// An empty port box keeps whatever ProxyPort the file held before.
 			if(0<proxyPort.Text.Length)
 				remoteFile.ProxyPort = int.Parse(proxyPort.Text);
-			// The constructor never reads UseImGearWebStream, so the dialog opens with
-			// ImGearWebStream checked and Ok stores the visible choice.
 			remoteFile.UseImGearWebStream = useImGearWebStream.Checked;
 		}
 
