@@ -115,6 +115,8 @@ namespace ImageGear.Windows.Forms
 					writeStream.Write(transferBuffer, 0, bytesRead);
 				}
 			}
+			// The PUT completes (and answers a credentials challenge) only when the response is read.
+			request.GetResponse().Close();
 		}
 
 		public WebRequest CreateRequest()

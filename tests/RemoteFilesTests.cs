@@ -1,0 +1,279 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using ImageGear.Core;
+using ImageGear.Formats;
+using Xunit;
+
+namespace ImageGear.Windows.Forms.Tests
+{
+	public class RemoteFilesTests
+	{
+		/// <summary>Serves Content to GET and keeps the body of a PUT, for user "ann" with password "pw" only.</summary>
+		sealed class Server : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			public readonly string Url;
+			public byte[] Content;
+			public byte[] Put;
+
+			public Server(byte[] content)
+			{
+				Content = content;
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				Url = "http://127.0.0.1:" + port + "/image";
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				new Thread(Serve) { IsBackground = true }.Start();
+			}
+
+			void Serve()
+			{
+				string expected = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("ann:pw"));
+				while (true)
+				{
+					HttpListenerContext c;
+					try { c = listener.GetContext(); } catch { return; }
+					MemoryStream body = new MemoryStream();
+					c.Request.InputStream.CopyTo(body);
+					if (c.Request.Headers["Authorization"] != expected)
+					{
+						c.Response.StatusCode = 401;
+						c.Response.AddHeader("WWW-Authenticate", "Basic realm=\"test\"");
+					}
+					else if (c.Request.HttpMethod == "PUT")
+						Put = body.ToArray();
+					else
+						c.Response.OutputStream.Write(Content, 0, Content.Length);
+					c.Response.Close();
+				}
+			}
+
+			public void Dispose() { listener.Close(); }
+		}
+
+		/// <summary>Fills the remote file box: URL, then "Advanced ..." with the given user and password.</summary>
+		static Func<Form, bool>[] RemoteBox(string url, string user, string password, bool webStream = true)
+		{
+			return new Func<Form, bool>[]
+			{
+				f =>
+				{
+					if (f.Name != "IGRemoteFileBox") return false;
+					f.Find<TextBox>("path").Text = url;
+					UI.Click(f, "advanced");
+					return true;
+				},
+				f =>
+				{
+					if (f.Name != "IGConnectionBox") return false;
+					f.Find<TextBox>("userName").Text = user;
+					f.Find<TextBox>("password").Text = password;
+					f.Find<RadioButton>(webStream ? "useImGearWebStream" : "useWebResponseStream").Checked = true;
+					UI.Click(f, "okay");
+					return true;
+				},
+				f => { if (f.Name != "IGRemoteFileBox") return false; UI.Click(f, "okay"); return true; },
+			};
+		}
+
+		static ImGearPage LocalPage(string path)
+		{
+			using (FileStream s = File.OpenRead(path))
+				return ImGearFileFormats.LoadPage(s, 0);
+		}
+
+		[Fact]
+		public void ChooseRemoteFileToLoadKeepsUrlAndConnectionSettings()
+		{
+			bool okEmpty = true, formatsEnabled = true, keptChoice = false;
+			ImGearLoadingSelection chosen = UI.Run(() => ImGearWinForms.SelectRemoteFileToLoad(null, "Remote"),
+				f =>
+				{
+					if (f.Name != "IGRemoteFileBox") return false;
+					okEmpty = f.Find<Button>("okay").Enabled;
+					formatsEnabled = f.Find<ComboBox>("formatsBox").Enabled;
+					f.Find<TextBox>("path").Text = "http://127.0.0.1:1/a.tif";
+					UI.Click(f, "advanced");
+					return true;
+				},
+				f =>
+				{
+					if (f.Name != "IGConnectionBox") return false;
+					f.Find<TextBox>("userName").Text = "ann";
+					f.Find<TextBox>("password").Text = "pw";
+					f.Find<TextBox>("domain").Text = "dom";
+					f.Find<CheckBox>("useProxy").Checked = true;
+					f.Find<TextBox>("proxyAddress").Text = "127.0.0.1";
+					f.Find<TextBox>("proxyPort").Text = "3128";
+					f.Find<RadioButton>("useWebResponseStream").Checked = true;
+					UI.Click(f, "okay");
+					return true;
+				},
+				f => { if (f.Name != "IGRemoteFileBox") return false; UI.Click(f, "advanced"); return true; },
+				f =>
+				{
+					if (f.Name != "IGConnectionBox") return false;
+					keptChoice = f.Find<RadioButton>("useWebResponseStream").Checked;
+					UI.Click(f, "okay");
+					return true;
+				},
+				f => { if (f.Name != "IGRemoteFileBox") return false; UI.Click(f, "okay"); return true; });
+
+			Assert.False(okEmpty);
+			Assert.False(formatsEnabled);
+			Assert.True(keptChoice);
+			ImGearRemoteFile file = Assert.IsType<ImGearRemoteFile>(chosen.File);
+			Assert.Equal("http://127.0.0.1:1/a.tif", file.Path);
+			Assert.Equal(new object[] { "ann", "pw", "dom", true, "127.0.0.1", 3128, false },
+				new object[] { file.UserName, file.Password, file.Domain, file.UseProxy, file.ProxyAddress, file.ProxyPort, file.UseImGearWebStream });
+			Assert.Equal(ImGearFormats.UNKNOWN, chosen.Format);
+
+			Assert.Null(UI.Run(() => ImGearWinForms.SelectFileToLoad(null, "Remote", true),
+				f => { if (f.Name != "IGRemoteFileBox") return false; UI.Click(f, "cancel"); return true; }));
+		}
+
+		/// <summary>Selects the first entry of the box's format list that names the given format.</summary>
+		static void ChooseFormat(Form f, string name)
+		{
+			ComboBox formats = f.Find<ComboBox>("formatsBox");
+			formats.SelectedIndex = formats.Items.Cast<object>().ToList().FindIndex(o => o.ToString().ToUpperInvariant().Contains(name));
+		}
+
+		[Fact]
+		public void ChooseRemoteTargetToSaveGivesUrlAndChosenFormat()
+		{
+			ImGearPage page = LocalPage(UI.Image(".png"));
+			bool formatsEnabled = false;
+			ImGearSavingSelection chosen = UI.Run(() => ImGearWinForms.SelectFileToSave(null, "Remote", page, true),
+				f =>
+				{
+					if (f.Name != "IGRemoteFileBox") return false;
+					formatsEnabled = f.Find<ComboBox>("formatsBox").Enabled;
+					ChooseFormat(f, "BMP");
+					f.Find<TextBox>("path").Text = "http://127.0.0.1:1/out";
+					UI.Click(f, "okay");
+					return true;
+				});
+			Assert.True(formatsEnabled);
+			Assert.Equal("http://127.0.0.1:1/out", chosen.File.Path);
+			Assert.Equal(ImGearSavingFormats.BMP, chosen.Format);
+		}
+
+		[Fact]
+		public void LoadRemoteFileWithAdjustDownloadsTheFirstPage()
+		{
+			using (Server server = new Server(File.ReadAllBytes(UI.Image(".png", 33, 21))))
+			{
+				ImGearPage page = UI.Run(() => ImGearWinForms.SelectFileToLoadWithAdjust(null, "Remote", true),
+					RemoteBox(server.Url, "ann", "pw"));
+				Assert.Equal(new[] { 33, 21 }, new[] { page.DIB.Width, page.DIB.Height });
+			}
+		}
+
+		/// <summary>Runs Load Page on a remote URL with the given page number, user and stream choice.</summary>
+		static ImGearPage LoadRemotePage(string url, int pageNumber, string password, bool webStream)
+		{
+			return UI.Run(() => ImGearWinForms.LoadPage(null),
+				new Func<Form, bool>[]
+				{
+					f =>
+					{
+						if (f.Name != "IGLoadPageBox") return false;
+						f.Find<RadioButton>("remoteType").Checked = true;
+						f.Find<NumericUpDown>("pageNumber").Text = pageNumber.ToString();
+						UI.Click(f, "browse");
+						return true;
+					}
+				}.Concat(RemoteBox(url, "ann", password, webStream)).Concat(new Func<Form, bool>[]
+				{
+					f => { if (f.Name != "IGLoadPageBox") return false; UI.Click(f, "okay"); return true; }
+				}).ToArray());
+		}
+
+		static byte[] TwoPageTiff()
+		{
+			using (Bitmap first = new Bitmap(20, 10))
+			using (Bitmap second = new Bitmap(12, 34))
+			using (MemoryStream tiff = new MemoryStream())
+			{
+				System.Drawing.Imaging.ImageCodecInfo codec = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders()
+					.First(e => e.MimeType == "image/tiff");
+				System.Drawing.Imaging.EncoderParameters multi = new System.Drawing.Imaging.EncoderParameters(1);
+				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
+					(long)System.Drawing.Imaging.EncoderValue.MultiFrame);
+				first.Save(tiff, codec, multi);
+				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
+					(long)System.Drawing.Imaging.EncoderValue.FrameDimensionPage);
+				first.SaveAdd(second, multi);
+				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
+					(long)System.Drawing.Imaging.EncoderValue.Flush);
+				first.SaveAdd(multi);
+				return tiff.ToArray();
+			}
+		}
+
+		[Fact]
+		public void LoadPageFromUrlThroughEitherStreamAndRefusedCredentials()
+		{
+			using (Server server = new Server(TwoPageTiff()))
+			{
+				ImGearPage second = LoadRemotePage(server.Url, 1, "pw", true);
+				Assert.Equal(new[] { 12, 34 }, new[] { second.DIB.Width, second.DIB.Height });
+
+				server.Content = File.ReadAllBytes(UI.Image(".png", 17, 9));
+				ImGearPage direct = LoadRemotePage(server.Url, 0, "pw", false);
+				Assert.Equal(new[] { 17, 9 }, new[] { direct.DIB.Width, direct.DIB.Height });
+
+				WebException refused = Assert.Throws<WebException>(() => LoadRemotePage(server.Url, 0, "wrong", true));
+				Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+			}
+		}
+
+		[Fact]
+		public void SavePageToUrlPutsTheEncodedPage()
+		{
+			ImGearPage page = LocalPage(UI.Image(".bmp", 26, 14));
+			using (Server server = new Server(new byte[0]))
+			{
+				bool saved = UI.Run(() => ImGearWinForms.SavePage(null, page),
+					new Func<Form, bool>[]
+					{
+						f =>
+						{
+							if (f.Name != "IGSavePageBox") return false;
+							f.Find<RadioButton>("remoteType").Checked = true;
+							UI.Click(f, "browse");
+							return true;
+						},
+						f =>
+						{
+							if (f.Name != "IGRemoteFileBox") return false;
+							ChooseFormat(f, "PNG");
+							return true;
+						}
+					}.Concat(RemoteBox(server.Url, "ann", "pw")).Concat(new Func<Form, bool>[]
+					{
+						f => { if (f.Name != "IGSavePageBox") return false; UI.Click(f, "okay"); return true; }
+					}).ToArray());
+				Assert.True(saved);
+				using (Bitmap arrived = new Bitmap(new MemoryStream(server.Put)))
+				{
+					Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, arrived.RawFormat);
+					Assert.Equal(new Size(26, 14), arrived.Size);
+					Assert.Equal(Color.Blue.ToArgb(), arrived.GetPixel(0, 0).ToArgb());
+					Assert.Equal(Color.Red.ToArgb(), arrived.GetPixel(25, 13).ToArgb());
+				}
+			}
+		}
+	}
+}
