@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Timer = System.Windows.Forms.Timer;
 using ImageGear.Core;
 using Xunit;
 
@@ -70,16 +69,14 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal(new[] { "A.B.Main()", "", "" }, rows[1]);
 		}
 
-		/// <summary>Shows a host window whose timer throws once from a UI event.</summary>
+		/// <summary>Shows a host window whose first paint throws from a UI event.</summary>
 		static void ThrowFromUiEvent(params Func<Form, bool>[] steps)
 		{
 			using (Form host = new Form { Text = "host" })
 			{
-				Timer thrower = new Timer { Interval = 100 };
-				thrower.Tick += (s, e) => { thrower.Stop(); throw new InvalidOperationException("from a UI event"); };
-				host.Shown += (s, e) => thrower.Start();
+				bool thrown = false;
+				host.Paint += (s, e) => { if (!thrown) { thrown = true; throw new InvalidOperationException("from a UI event"); } };
 				UI.Run(() => host.ShowDialog(), steps);
-				thrower.Dispose();
 			}
 		}
 
@@ -91,8 +88,7 @@ namespace ImageGear.Windows.Forms.Tests
 			try
 			{
 				ThrowFromUiEvent(
-					f => { if (f.Name != "IGExceptionInfoBox") return false; shown = f.Find<TextBox>("exMessage").Text; f.Close(); return true; },
-					f => { if (f.Text != "host") return false; f.Close(); return true; });
+					f => { if (f.Name != "IGExceptionInfoBox") return false; shown = f.Find<TextBox>("exMessage").Text; f.Close(); return true; });
 			}
 			finally { ImGearWinForms.UnRegisterExceptionHandler(); }
 			Assert.Equal("from a UI event", shown);
@@ -102,13 +98,8 @@ namespace ImageGear.Windows.Forms.Tests
 			Application.ThreadException += mine;
 			try
 			{
-				ThrowFromUiEvent(f =>
-				{
-					Assert.NotEqual("IGExceptionInfoBox", f.Name);
-					if (other == null) return false;
-					f.Close();
-					return true;
-				});
+				// An exception box left open here would fail the run as a dialog nobody closed.
+				ThrowFromUiEvent();
 			}
 			finally { Application.ThreadException -= mine; }
 			Assert.Equal("from a UI event", other.Message);
