@@ -230,13 +230,14 @@ namespace ImageGear.Windows.Forms
 				method.Items.Add(am);
 			}
 
+			// TrackBar accepts only 0 to 100 here, and the threshold is truncated to an int.
+			// It is read first: selecting the method writes the track bar's value to the view.
+			threshold.Value = 
+				(int)imGearPageView.Display.AntiAliasing.Threshold;
+
 			method.SelectedIndex = method.Items.IndexOf(
 				imGearPageView.Display.AntiAliasing.Method
 			);
-
-			// TrackBar accepts only 0 to 100 here, and the threshold is truncated to an int.
-			threshold.Value = 
-				(int)imGearPageView.Display.AntiAliasing.Threshold;
 
 			//ColorAA
 			foreach(ImageGear.Display.ImGearColorAliasModes am in

@@ -84,20 +84,18 @@ namespace ImageGear.Windows.Forms
 		public ImGearPageView SourceView {
 			get { return sourceView; }
 			set {
-				// Assigning null unhooks the handlers from the current view.
+				// Handlers come off the current view before going on the new one.
+				if(sourceView != null) {
+					sourceView.MouseMove -= new MouseEventHandler(this.sourceView_MouseMove);
+					sourceView.MouseDown -= new MouseEventHandler(this.sourceView_MouseDown);
+					sourceView.MouseUp -= new MouseEventHandler(this.sourceView_MouseUp);
+					sourceView.Invalidated -= new System.Windows.Forms.InvalidateEventHandler(this.value_Invalidated);
+				}
 				if(value != null) {
 					value.MouseMove += new MouseEventHandler(this.sourceView_MouseMove);
 					value.MouseDown += new MouseEventHandler(this.sourceView_MouseDown);
 					value.MouseUp += new MouseEventHandler(this.sourceView_MouseUp);
 					value.Invalidated += new System.Windows.Forms.InvalidateEventHandler(this.value_Invalidated);
-				}
-				else {
-					if(sourceView != null) {
-						sourceView.MouseMove -= new MouseEventHandler(this.sourceView_MouseMove);
-						sourceView.MouseDown -= new MouseEventHandler(this.sourceView_MouseDown);
-						sourceView.MouseUp -= new MouseEventHandler(this.sourceView_MouseUp);
-						sourceView.Invalidated -= new System.Windows.Forms.InvalidateEventHandler(this.value_Invalidated);
-					}
 				}
 			
 				sourceView = value;
@@ -328,7 +326,7 @@ namespace ImageGear.Windows.Forms
 			myRect.Inflate(-2,-2);
 			myRect.Offset(1,1);
 
-			e.graphics.DrawRectangle(System.Drawing.Pens.LightGreen, panRect);
+			e.graphics.DrawRectangle(System.Drawing.Pens.LightGreen, myRect);
 		}
 
 		private void RedrawDestination()

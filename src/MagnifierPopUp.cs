@@ -19,6 +19,8 @@ namespace ImageGear.Windows.Forms
 		public MagnifierPopUp()
 		{
 			InitializeComponent();
+			// The designer leaves the linked-mode look; match it to the starting mode.
+			IsPopUp = isPopUp;
 		}
 
 		public bool IsPopUp
