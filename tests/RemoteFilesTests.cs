@@ -61,6 +61,12 @@ namespace ImageGear.Windows.Forms.Tests
 			public void Dispose() { listener.Close(); }
 		}
 
+		/// <summary>Clicks a button that opens a dialog once this step has returned, so the next step can fill that dialog.</summary>
+		static void Open(Form f, string button)
+		{
+			f.BeginInvoke((Action)(() => UI.Click(f, button)));
+		}
+
 		/// <summary>Fills the remote file box: URL, then "Advanced ..." with the given user and password.</summary>
 		static Func<Form, bool>[] RemoteBox(string url, string user, string password, bool webStream = true)
 		{
@@ -70,7 +76,7 @@ namespace ImageGear.Windows.Forms.Tests
 				{
 					if (f.Name != "IGRemoteFileBox") return false;
 					f.Find<TextBox>("path").Text = url;
-					UI.Click(f, "advanced");
+					Open(f, "advanced");
 					return true;
 				},
 				f =>
@@ -103,7 +109,7 @@ namespace ImageGear.Windows.Forms.Tests
 					okEmpty = f.Find<Button>("okay").Enabled;
 					formatsEnabled = f.Find<ComboBox>("formatsBox").Enabled;
 					f.Find<TextBox>("path").Text = "http://127.0.0.1:1/a.tif";
-					UI.Click(f, "advanced");
+					Open(f, "advanced");
 					return true;
 				},
 				f =>
@@ -119,7 +125,7 @@ namespace ImageGear.Windows.Forms.Tests
 					UI.Click(f, "okay");
 					return true;
 				},
-				f => { if (f.Name != "IGRemoteFileBox") return false; UI.Click(f, "advanced"); return true; },
+				f => { if (f.Name != "IGRemoteFileBox") return false; Open(f, "advanced"); return true; },
 				f =>
 				{
 					if (f.Name != "IGConnectionBox") return false;
@@ -191,7 +197,7 @@ namespace ImageGear.Windows.Forms.Tests
 						if (f.Name != "IGLoadPageBox") return false;
 						f.Find<RadioButton>("remoteType").Checked = true;
 						f.Find<NumericUpDown>("pageNumber").Text = pageNumber.ToString();
-						UI.Click(f, "browse");
+						Open(f, "browse");
 						return true;
 					}
 				}.Concat(RemoteBox(url, "ann", password, webStream)).Concat(new Func<Form, bool>[]
@@ -200,32 +206,42 @@ namespace ImageGear.Windows.Forms.Tests
 				}).ToArray());
 		}
 
-		static byte[] TwoPageTiff()
+		/// <summary>An uncompressed RGB TIFF at 72 dpi, written byte by byte, with one page of each size (libgdiplus cannot add pages).</summary>
+		static byte[] MultiPageTiff(params Size[] sizes)
 		{
-			using (Bitmap first = new Bitmap(20, 10))
-			using (Bitmap second = new Bitmap(12, 34))
-			using (MemoryStream tiff = new MemoryStream())
+			MemoryStream tiff = new MemoryStream();
+			BinaryWriter w = new BinaryWriter(tiff);
+			w.Write(new[] { (byte)'I', (byte)'I' });
+			w.Write((short)42);
+			w.Write(8);
+			for (int p = 0; p < sizes.Length; p++)
 			{
-				System.Drawing.Imaging.ImageCodecInfo codec = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders()
-					.First(e => e.MimeType == "image/tiff");
-				System.Drawing.Imaging.EncoderParameters multi = new System.Drawing.Imaging.EncoderParameters(1);
-				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
-					(long)System.Drawing.Imaging.EncoderValue.MultiFrame);
-				first.Save(tiff, codec, multi);
-				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
-					(long)System.Drawing.Imaging.EncoderValue.FrameDimensionPage);
-				first.SaveAdd(second, multi);
-				multi.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag,
-					(long)System.Drawing.Imaging.EncoderValue.Flush);
-				first.SaveAdd(multi);
-				return tiff.ToArray();
+				int dpi = (int)tiff.Position + 2 + 11 * 12 + 4, pixels = dpi + 8, length = 3 * sizes[p].Width * sizes[p].Height;
+				// tag, type (4 LONG, 5 RATIONAL at an offset), value
+				int[,] tags = { { 256, 4, sizes[p].Width }, { 257, 4, sizes[p].Height }, { 258, 4, 8 }, { 259, 4, 1 },
+					{ 262, 4, 2 }, { 273, 4, pixels }, { 277, 4, 3 }, { 278, 4, sizes[p].Height }, { 279, 4, length },
+					{ 282, 5, dpi }, { 283, 5, dpi } };
+				w.Write((short)tags.GetLength(0));
+				for (int t = 0; t < tags.GetLength(0); t++)
+				{
+					w.Write((short)tags[t, 0]);
+					w.Write((short)tags[t, 1]);
+					w.Write(1);
+					w.Write(tags[t, 2]);
+				}
+				int next = pixels + length + length % 2;
+				w.Write(p + 1 < sizes.Length ? next : 0);
+				w.Write(72);
+				w.Write(1);
+				w.Write(Enumerable.Repeat((byte)(60 * p), length + length % 2).ToArray());
 			}
+			return tiff.ToArray();
 		}
 
 		[Fact]
 		public void LoadPageFromUrlThroughEitherStreamAndRefusedCredentials()
 		{
-			using (Server server = new Server(TwoPageTiff()))
+			using (Server server = new Server(MultiPageTiff(new Size(20, 10), new Size(12, 34))))
 			{
 				ImGearPage second = LoadRemotePage(server.Url, 1, "pw", true);
 				Assert.Equal(new[] { 12, 34 }, new[] { second.DIB.Width, second.DIB.Height });
@@ -252,7 +268,7 @@ namespace ImageGear.Windows.Forms.Tests
 						{
 							if (f.Name != "IGSavePageBox") return false;
 							f.Find<RadioButton>("remoteType").Checked = true;
-							UI.Click(f, "browse");
+							Open(f, "browse");
 							return true;
 						},
 						f =>
