@@ -178,7 +178,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void LoadRemoteFileWithAdjustDownloadsTheFirstPage()
 		{
-			using (Server server = new Server(File.ReadAllBytes(UI.Image(".png", 33, 21))))
+			using (Server server = new Server(MultiPageTiff(new Size(33, 21), new Size(5, 7))))
 			{
 				ImGearPage page = UI.Run(() => ImGearWinForms.SelectFileToLoadWithAdjust(null, "Remote", true),
 					RemoteBox(server.Url, "ann", "pw"));
