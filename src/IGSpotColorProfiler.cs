@@ -50,12 +50,10 @@ namespace ImageGear.Windows.Forms
 
 			for(int i = 0; i < nFilesCount; i++)
 			{
-				// The native call writes into this 255-character buffer, and the value is cut at
-				// its terminating null. Keys run from File0 to File{Count-1}.
-				colorBookFilename[i] = new String(' ', 255);
-				IGSpotColorProfiler.Win32.GetPrivateProfileString("Color Book Files", "File"+i.ToString(), "", colorBookFilename[i], 255, strINIFileName);
-				int index = colorBookFilename[i].IndexOf('\0');
-				colorBookFilename[i] = colorBookFilename[i].Remove(index, colorBookFilename[i].Length - index);
+				// The native call writes into this 255-character buffer. Keys run from File0 to File{Count-1}.
+				System.Text.StringBuilder buffer = new System.Text.StringBuilder(255);
+				IGSpotColorProfiler.Win32.GetPrivateProfileString("Color Book Files", "File"+i.ToString(), "", buffer, 255, strINIFileName);
+				colorBookFilename[i] = buffer.ToString();
 			}
 			return colorBookFilename;
 		}
@@ -73,8 +71,8 @@ namespace ImageGear.Windows.Forms
 			//get ignore value
 			int nIgnoreValue = IGSpotColorProfiler.Win32.GetPrivateProfileInt("Color Book Files", "Ignore Unknown Spot Colors", 0, strINIFileName);
 					
-			//delete INI file
-			File.Delete(strINIFileName);	//only clears accessed files but clears for check (other color books may exist - not in memory yet so don't wipe out wish for them to exist)
+			//remove our section of the INI file (it also holds other settings, e.g. [ColorProfiles])
+			IGSpotColorProfiler.Win32.WritePrivateProfileString("Color Book Files", null, null, strINIFileName);
 
 			//if remember setting is set then store us and books in memory 
 			if (bRememberSettings)
@@ -86,8 +84,8 @@ namespace ImageGear.Windows.Forms
 				//get all books in memory and save filenames
 				ImGearColorBook[] imcbAllBooks = ImGearColorBooks.GetAllBooks();
 				
-				// The ignore value was read before the file was deleted, so it survives the
-				// rewrite. When settings are not remembered, it is lost along with the file. Count
+				// The ignore value was read before the section was removed, so it survives the
+				// rewrite. When settings are not remembered, it is lost along with the section. Count
 				// followed by File0..File{Count-1} is the layout ReadColorBooks expects.
 				IGSpotColorProfiler.Win32.WritePrivateProfileString("Color Book Files", "Count", imcbAllBooks.Length.ToString(), strINIFileName);
 
@@ -112,7 +110,7 @@ namespace ImageGear.Windows.Forms
 			/// CharSet.Auto selects the wide-character entry points on Windows NT platforms.
 			/// </summary>
 			[DllImport("Kernel32.dll", EntryPoint="GetPrivateProfileString", CharSet=CharSet.Auto)]
-			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, string sString, int iSize, string sFile);
+			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, System.Text.StringBuilder sString, int iSize, string sFile);
 
 			[DllImport("Kernel32.dll", EntryPoint="WritePrivateProfileString", CharSet=CharSet.Auto)]
 			public static extern bool WritePrivateProfileString(string sSection, string sKey, string sString, string sFile);

@@ -556,7 +556,7 @@ namespace ImageGear.Windows.Forms
 		{
 			// Private profile functions.
 			[DllImport("Kernel32.dll", EntryPoint = "GetPrivateProfileString", CharSet = CharSet.Auto)]
-			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, string sString, int iSize, string sFile);
+			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, System.Text.StringBuilder sString, int iSize, string sFile);
 			[DllImport("Kernel32.dll", EntryPoint = "WritePrivateProfileString", CharSet = CharSet.Auto)]
 			public static extern bool WritePrivateProfileString(string sSection, string sKey, string sString, string sFile);
 		}
@@ -573,12 +573,10 @@ namespace ImageGear.Windows.Forms
 
 		private static string GetIniString(string key, string defaultValue)
 		{
-			// A 255-character buffer is passed as a string for the native call to fill; the text
-			// ends at the first null character.
-			string buffer = new String(' ', 255);
+			// A 255-character buffer is passed for the native call to fill.
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder(255);
 			Win32.GetPrivateProfileString(IniSection, key, defaultValue, buffer, 255, GetINIFileName());
-			int null_position = buffer.IndexOf('\0');
-			return buffer.Remove(null_position, buffer.Length-null_position);
+			return buffer.ToString();
 		}
 
 		/// <summary>
