@@ -490,9 +490,9 @@ namespace ImageGear.Windows.Forms
 
 		private void ApplySettings()
 		{
-			// The Enable setting is read from the check box, not from m_Enable; the two are kept
-			// equal by the CheckedChanged handler.
-			ImGearColorProfileManager.EnableProfiles = chkEnableProfiles.Checked;
+			// The Enable setting is read from m_Enable, which the CheckedChanged handler keeps
+			// equal to the check box and Cancel restores.
+			ImGearColorProfileManager.EnableProfiles = m_Enable;
 			// Each profile is reloaded from disk on every apply, and a failing file shows its own
 			// message without stopping the other settings.
 			SetRgbProfile(m_RGBProfilePath);

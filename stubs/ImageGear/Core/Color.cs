@@ -45,6 +45,7 @@ namespace ImageGear.Core
 		}
 	}
 
+	/// <summary>Colour-book vendors; a book read from an .acb file has that file's book identifier as its vendor.</summary>
 	public enum ImGearSpotColorVendorID
 	{
 		IG_SPOT_COLOR_VENDOR_UNKNOWN = 0,
@@ -147,16 +148,98 @@ namespace ImageGear.Core
 			return null;
 		}
 
-		/// <summary>Vendors whose books stand for this one; none are known.</summary>
+		/// <summary>Vendors whose books stand for this one: the user's custom book stands for every other vendor.</summary>
 		public static ImGearSpotColorVendorID[] GetSynonyms(ImGearSpotColorVendorID vendorID)
 		{
-			return new ImGearSpotColorVendorID[0];
+			if (vendorID == ImGearSpotColorVendorID.IG_SPOT_COLOR_VENDOR_CUSTOM)
+				return new ImGearSpotColorVendorID[0];
+			return new ImGearSpotColorVendorID[] { ImGearSpotColorVendorID.IG_SPOT_COLOR_VENDOR_CUSTOM };
 		}
 
 		/// <summary>Reads a colour-book file and registers it; returns its index, or -2 when the file is not a colour book.</summary>
 		public static int AddBookFromFile(string fileName)
 		{
-			throw new NotImplementedException();
+			ImGearColorBook book;
+			try
+			{
+				using (BinaryReader reader = new BinaryReader(File.OpenRead(fileName)))
+					book = ReadAcb(reader);
+			}
+			catch (IOException) { return -2; }
+			catch (UnauthorizedAccessException) { return -2; }
+			catch (ArgumentException) { return -2; }
+			if (book == null) return -2;
+			book.FileName = fileName;
+			Books.Add(book);
+			return Books.Count - 1;
+		}
+
+		/// <summary>
+		/// An Adobe colour book (.acb), big-endian: "8BCB", version, book identifier, title, prefix,
+		/// postfix and description (each a UInt32 count of UTF-16 characters), colour count, page size,
+		/// page selector offset, colour space (0 RGB, 2 CMYK, 7 Lab); then each colour: name, a 6-byte
+		/// catalog code and 3 component bytes (4 for CMYK). Colour ids are the code's bytes read as a
+		/// number; CMYK becomes ink amounts (the file stores 255 for no ink); Lab keeps its bytes
+		/// (L scaled to 0..255, a and b offset by 128). Null when the data is not such a book.
+		/// </summary>
+		static ImGearColorBook ReadAcb(BinaryReader reader)
+		{
+			if (System.Text.Encoding.ASCII.GetString(ReadBytes(reader, 4)) != "8BCB") return null;
+			ReadUInt16(reader);
+			int identifier = ReadUInt16(reader);
+			string title = ReadText(reader), prefix = ReadText(reader), postfix = ReadText(reader), description = ReadText(reader);
+			int count = ReadUInt16(reader);
+			ReadUInt16(reader);
+			ReadUInt16(reader);
+			ImGearColorSpaceIDs space;
+			switch (ReadUInt16(reader))
+			{
+				case 0: space = ImGearColorSpaceIDs.RGB; break;
+				case 2: space = ImGearColorSpaceIDs.CMYK; break;
+				case 7: space = ImGearColorSpaceIDs.Lab; break;
+				default: return null;
+			}
+			ImGearColorBook book = new ImGearColorBook((ImGearSpotColorVendorID)identifier, title, space);
+			book.Prefix = prefix;
+			book.Postfix = postfix;
+			book.Description = description;
+			int components = space == ImGearColorSpaceIDs.CMYK ? 4 : 3;
+			for (int i = 0; i < count; i++)
+			{
+				string name = ReadText(reader);
+				long id = 0;
+				foreach (byte b in ReadBytes(reader, 6)) id = (id << 8) | b;
+				byte[] bytes = ReadBytes(reader, components);
+				ImGearPixel value = new ImGearPixel(components, 8);
+				for (int c = 0; c < components; c++)
+					value[c] = space == ImGearColorSpaceIDs.CMYK ? 255 - bytes[c] : bytes[c];
+				book.Add(new ImGearColorBookColor(name, id, value, space));
+			}
+			return book;
+		}
+
+		static int ReadUInt16(BinaryReader reader)
+		{
+			byte[] b = ReadBytes(reader, 2);
+			return b[0] << 8 | b[1];
+		}
+
+		static byte[] ReadBytes(BinaryReader reader, int count)
+		{
+			byte[] bytes = reader.ReadBytes(count);
+			if (bytes.Length < count) throw new EndOfStreamException();
+			return bytes;
+		}
+
+		/// <summary>A UInt32 count of UTF-16BE characters, without trailing NULs; a "$$$/key=text" string gives its text.</summary>
+		static string ReadText(BinaryReader reader)
+		{
+			byte[] b = ReadBytes(reader, 4);
+			long length = (long)b[0] << 24 | (long)b[1] << 16 | (long)b[2] << 8 | b[3];
+			if (length * 2 > reader.BaseStream.Length - reader.BaseStream.Position) throw new EndOfStreamException();
+			string text = System.Text.Encoding.BigEndianUnicode.GetString(ReadBytes(reader, (int)length * 2)).TrimEnd('\0');
+			if (text.StartsWith("$$$/") && text.Contains("=")) text = text.Substring(text.IndexOf('=') + 1);
+			return text;
 		}
 
 		/// <summary>Replaces the registered books with those read from the files (empty names and failures skipped).</summary>

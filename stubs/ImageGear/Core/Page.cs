@@ -29,6 +29,24 @@ namespace ImageGear.Core
 			SetBitmap(bitmap);
 		}
 
+		/// <summary>
+		/// A page of the bitmap's pixels with extra channels of 8 bits each (their pixels are 0), one
+		/// for each entry of extraChannels (the DIB keeps that array); none when it is null or empty.
+		/// </summary>
+		public ImGearRasterPage(Bitmap bitmap, ImGearExtraChannelInfo[] extraChannels)
+			: this(bitmap)
+		{
+			if (extraChannels == null || extraChannels.Length == 0) return;
+			int[] depths = new int[DIB.ChannelCount + extraChannels.Length];
+			DIB.ChannelDepths.CopyTo(depths, 0);
+			for (int i = DIB.ChannelCount; i < depths.Length; i++) depths[i] = 8;
+			DIB.ChannelDepths = depths;
+			DIB.ChannelCount = depths.Length;
+			DIB.BitDepth += 8 * extraChannels.Length;
+			DIB.ColorSpace = new ImGearColorSpace(DIB.ColorSpace.Value, DIB.ColorSpace.ContainsAlpha, true);
+			DIB.ExtraChannelInfo = extraChannels;
+		}
+
 		public ImGearColorProfile ColorProfile { get; internal set; }
 
 		/// <summary>A copy with its own bitmap and DIB; metadata and colour profile are shared.</summary>
