@@ -69,13 +69,11 @@ namespace ImageGear.Windows.Forms.Tests
 			};
 		}
 
-		static ImGearPage Page(PixelFormatChoice format, params ImGearExtraChannelInfo[] extra)
+		static ImGearPage Load(string extension)
 		{
-			return new ImGearRasterPage(new Bitmap(8, 8, format == PixelFormatChoice.Rgb
-				? System.Drawing.Imaging.PixelFormat.Format24bppRgb : System.Drawing.Imaging.PixelFormat.Format8bppIndexed), extra);
+			using (FileStream stream = File.OpenRead(UI.Image(extension)))
+				return ImageGear.Formats.ImGearFileFormats.LoadPage(stream, 0);
 		}
-
-		enum PixelFormatChoice { Rgb, Palette }
 
 		[Fact]
 		public void ColorBooksAreAddedListedShownDeletedAndRemembered()
@@ -161,8 +159,8 @@ namespace ImageGear.Windows.Forms.Tests
 		public void MissingSpotColorsAreBrowsedDefinedOrIgnored()
 		{
 			ImGearSpotColorVendorID vendor = (ImGearSpotColorVendorID)3002;
-			ImGearPage page = Page(PixelFormatChoice.Rgb, new ImGearSpotChannelInfo(vendor, 17),
-				new ImGearColorChannelInfo(new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new ImGearPixel(3, 8)));
+			ImGearPage page = new ImGearRasterPage(new Bitmap(8, 8), new ImGearExtraChannelInfo[] { new ImGearSpotChannelInfo(vendor, 17),
+				new ImGearColorChannelInfo(new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new ImGearPixel(3, 8)) });
 			bool books = false;
 			UI.Run(() => ImGearColorBookSettings.CheckForSpotColors(page),
 				Press("ImGearSpotColorsMissingBox", "browseBtn"),
@@ -191,7 +189,7 @@ namespace ImageGear.Windows.Forms.Tests
 			// The custom colour now stands for the page's spot colour: nothing is asked.
 			UI.Run(() => ImGearColorBookSettings.CheckForSpotColors(page));
 
-			ImGearPage other = Page(PixelFormatChoice.Rgb, new ImGearSpotChannelInfo(vendor, 99));
+			ImGearPage other = new ImGearRasterPage(new Bitmap(8, 8), new ImGearExtraChannelInfo[] { new ImGearSpotChannelInfo(vendor, 99) });
 			UI.Run(() => ImGearColorBookSettings.CheckForSpotColors(other),
 				Press("ImGearSpotColorsMissingBox", "btnOK", f => f.Find<CheckBox>("chkIgnoreUnknownSpotColors").Checked = true));
 			Assert.Contains("Ignore Unknown Spot Colors=1", File.ReadAllText(Ini));
@@ -250,7 +248,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void ColorMismatchAsksForColorPagesUntilAChoiceIsStored()
 		{
-			ImGearPage color = Page(PixelFormatChoice.Rgb), palette = Page(PixelFormatChoice.Palette);
+			ImGearPage color = Load(".png"), palette = Load(".gif");
 			string junk = UI.TempFile(".icm");
 			File.WriteAllText(junk, "not a profile");
 			File.WriteAllText(Ini, "[ColorProfiles]\nCMYKColorProfilePath=" + junk + "\n");
@@ -274,6 +272,7 @@ namespace ImageGear.Windows.Forms.Tests
 			UI.Run(() => ImGearColorProfileSettings.CheckColorMismatch(color));
 			ImGearColorProfileSettings.SetActivationMode(ImGearColorProfileActivationMode.Undefined);
 			UI.Run(() => ImGearColorProfileSettings.CheckColorMismatch(palette));
+			Assert.Equal(ImGearColorSpaceIDs.Palette, palette.DIB.ColorSpace.Value & ImGearColorSpaceIDs.BaseMask);
 		}
 	}
 }
