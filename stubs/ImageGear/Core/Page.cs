@@ -29,6 +29,28 @@ namespace ImageGear.Core
 			SetBitmap(bitmap);
 		}
 
+		/// <summary>A white 8-bit RGB page with extraChannels 8-bit extra channels after the colour channels; their
+		/// infos in DIB.ExtraChannelInfo start as Unknown, "Extra channel 1" and so on, until a program puts others there.</summary>
+		public ImGearRasterPage(int width, int height, int extraChannels)
+			: this(new Bitmap(width, height, PixelFormat.Format24bppRgb))
+		{
+			using (Graphics g = Graphics.FromImage(Bitmap))
+				g.Clear(Color.White);
+			ImGearExtraChannelInfo[] infos = new ImGearExtraChannelInfo[extraChannels];
+			int[] depths = new int[DIB.ChannelCount + extraChannels];
+			DIB.ChannelDepths.CopyTo(depths, 0);
+			for (int i = 0; i < extraChannels; i++)
+			{
+				infos[i] = new ImGearExtraChannelInfo(ImGearExtraChannelType.Unknown) { Name = "Extra channel " + (i + 1) };
+				depths[DIB.ChannelCount + i] = 8;
+			}
+			DIB.ExtraChannelInfo = infos;
+			DIB.ChannelDepths = depths;
+			DIB.ChannelCount = depths.Length;
+			DIB.BitDepth += 8 * extraChannels;
+			DIB.ColorSpace = new ImGearColorSpace(DIB.ColorSpace.Value, DIB.ColorSpace.ContainsAlpha, extraChannels > 0);
+		}
+
 		public ImGearColorProfile ColorProfile { get; internal set; }
 
 		/// <summary>A copy with its own bitmap and DIB; metadata and colour profile are shared.</summary>

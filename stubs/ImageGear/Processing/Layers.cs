@@ -1,6 +1,8 @@
 // Stand-in for the ImageGear imaging SDK: layered pages and their layers.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using ImageGear.Core;
 
 namespace ImageGear.Processing.Layers
@@ -53,20 +55,65 @@ namespace ImageGear.Processing.Layers
 		}
 	}
 
-	/// <summary>A page made of layers, the first at the bottom.</summary>
+	/// <summary>A page made of layers, the first at the bottom. Its image (and DIB) is the one the last Flatten drew; none before.</summary>
 	public class ImGearLayeredPage : ImGearPage
 	{
-		internal ImGearLayeredPage()
+		ImGearRasterPage flat;
+
+		public ImGearLayeredPage()
 		{
 			Layers = new ImGearLayerCollection();
 		}
 
 		public ImGearLayerCollection Layers { get; private set; }
 
-		/// <summary>Merges the visible image layers (location, opacity) into one image.</summary>
+		/// <summary>The flattened pixels, or null before the first Flatten.</summary>
+		internal Bitmap Bitmap { get { return flat == null ? null : flat.Bitmap; } }
+
+		/// <summary>Draws the visible image layers, bottom first, at their location and opacity into one
+		/// transparent ARGB image reaching from 0,0 to the farthest layer's right and bottom edge.</summary>
 		public void Flatten()
 		{
-			throw new NotImplementedException();
+			int width = 1, height = 1;
+			foreach (ImGearLayer layer in Layers.List)
+			{
+				Bitmap pixels = VisiblePixels(layer);
+				if (pixels == null) continue;
+				ImGearPoint at = ((ImGearImageLayer)layer).Location;
+				width = Math.Max(width, at.X + pixels.Width);
+				height = Math.Max(height, at.Y + pixels.Height);
+			}
+			Bitmap result = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+			using (Graphics g = Graphics.FromImage(result))
+			{
+				g.Clear(Color.Transparent);
+				foreach (ImGearLayer layer in Layers.List)
+				{
+					Bitmap pixels = VisiblePixels(layer);
+					if (pixels == null) continue;
+					ImGearImageLayer imageLayer = (ImGearImageLayer)layer;
+					using (ImageAttributes attributes = new ImageAttributes())
+					{
+						ColorMatrix matrix = new ColorMatrix();
+						matrix.Matrix33 = Math.Max(0, Math.Min(255, imageLayer.Opacity)) / 255f;
+						attributes.SetColorMatrix(matrix);
+						g.DrawImage(pixels, new Rectangle(imageLayer.Location.X, imageLayer.Location.Y, pixels.Width, pixels.Height),
+							0, 0, pixels.Width, pixels.Height, GraphicsUnit.Pixel, attributes);
+					}
+				}
+			}
+			flat = new ImGearRasterPage(result);
+			DIB = flat.DIB;
+		}
+
+		/// <summary>The pixels of a visible image layer's page (a layered one by its last Flatten), else null.</summary>
+		static Bitmap VisiblePixels(ImGearLayer layer)
+		{
+			ImGearImageLayer imageLayer = layer as ImGearImageLayer;
+			if (imageLayer == null || !imageLayer.Visible || imageLayer.Image == null) return null;
+			if (imageLayer.Image is ImGearRasterPage) return ((ImGearRasterPage)imageLayer.Image).Bitmap;
+			if (imageLayer.Image is ImGearLayeredPage) return ((ImGearLayeredPage)imageLayer.Image).Bitmap;
+			return null;
 		}
 	}
 }
