@@ -52,7 +52,7 @@ namespace ImageGear.Windows.Forms.Tests
 
 		static void Later(Form f, string button)
 		{
-			f.BeginInvoke((Action)(() => f.Click(button)));
+			f.BeginInvoke((Action)(() => UI.Click(f, button)));
 		}
 
 		[Fact]
@@ -81,8 +81,8 @@ namespace ImageGear.Windows.Forms.Tests
 			{
 				if (f.Name != "ImGearExtraChannelColorChoice") return false;
 				f.Find<ListBox>("listBoxColors").SelectedIndex = 0;
-				f.Click("buttonSave");
-				f.Click("buttonCancel");
+				UI.Click(f, "buttonSave");
+				UI.Click(f, "buttonCancel");
 				return true;
 			}, f =>
 			{
@@ -101,7 +101,7 @@ namespace ImageGear.Windows.Forms.Tests
 			}, f =>
 			{
 				if (f.Name != "ImGearExtraChannelsSwitching") return false;
-				f.Click("btnOK");
+				UI.Click(f, "btnOK");
 				return true;
 			});
 			Assert.Equal(new[] { "Ink", "Extra channel 2" }, rows);
@@ -143,13 +143,13 @@ namespace ImageGear.Windows.Forms.Tests
 				f.Find<TextBox>("textColorComponent2").Text = "0";
 				f.Find<TextBox>("textColorComponent3").Text = "255";
 				rgb = preview.BackColor;
-				f.Click("buttonSave");
+				UI.Click(f, "buttonSave");
 				typed = infos[0];
 				f.Find<RadioButton>("radioButtonColorbook").Checked = true;
 				f.Find<ListBox>("listBoxColors").SelectedIndex = 0;
 				book = preview.BackColor;
-				f.Click("buttonSave");
-				f.Click("buttonCancel");
+				UI.Click(f, "buttonSave");
+				UI.Click(f, "buttonCancel");
 				return true;
 			});
 			Assert.Equal(new[] { "CMYK", "0", "255", "255", "0" }, start);
@@ -194,7 +194,7 @@ namespace ImageGear.Windows.Forms.Tests
 				list.SetItemChecked(2, false);
 				Assert.False(page.Layers[2].Visible);
 				list.SelectedIndex = 2;
-				f.Click("buttonDelete");
+				UI.Click(f, "buttonDelete");
 				Later(f, "buttonNew");
 				return true;
 			}, f => UI.FileDialog(f, lime), f =>
@@ -207,14 +207,14 @@ namespace ImageGear.Windows.Forms.Tests
 			{
 				if (f.Name != "LayerPropertiesBox") return false;
 				f.Find<TextBox>("txtName").Text = "Base";
-				f.Click("buttonOK");
+				UI.Click(f, "buttonOK");
 				return true;
 			}, f =>
 			{
 				if (f.Name != "ImGearLayersSwitching") return false;
 				end = f.Find<CheckedListBox>("checkedListBoxLayers").Items.Cast<string>().ToArray();
-				f.Click("buttonMerge");
-				f.Click("btnOK");
+				UI.Click(f, "buttonMerge");
+				UI.Click(f, "btnOK");
 				return true;
 			});
 			Assert.Equal(new[] { "Red", "Blue", "Yellow" }, rows);
@@ -228,8 +228,8 @@ namespace ImageGear.Windows.Forms.Tests
 			// half opacity over red, blue alone at half opacity, and nothing outside the layers.
 			view.Display.Background.Color.Red = view.Display.Background.Color.Green = view.Display.Background.Color.Blue = 0;
 			view.Display.UpdateZoomFrom(new ImGearZoomInfo(1, 1, true, true));
-			view.Display.Layout.Alignment.Horizontal = ImGearAlignmentHModes.Left;
-			view.Display.Layout.Alignment.Vertical = ImGearAlignmentVModes.Top;
+			view.Display.Layout.Alignment.Horizontal = ImGearAlignmentHModes.LeftAligned;
+			view.Display.Layout.Alignment.Vertical = ImGearAlignmentVModes.TopAligned;
 			using (Bitmap shown = new Bitmap(view.Width, view.Height))
 			{
 				view.DrawToBitmap(shown, new Rectangle(0, 0, view.Width, view.Height));
@@ -282,14 +282,14 @@ namespace ImageGear.Windows.Forms.Tests
 				infoWidth = f.Find<Control>("imageWidth").Text;
 				f.Close();
 				return true;
-			}, edit, f => { f.Click("button2"); return true; });
+			}, edit, f => { UI.Click(f, "button2"); return true; });
 			Assert.Equal(new[] { "Top", "3", "4", "Opacity 50%", "128" }, shown);
 			Assert.Equal(new Size(136, 68), preview);
 			Assert.Equal("200", infoWidth);
 			Assert.Equal("Opacity 25%", percent);
 			Assert.Equal(("Top", 3, 4, 128), (layer.Name, layer.Location.X, layer.Location.Y, layer.Opacity));
 
-			DialogResult result = UI.Run(() => new LayerPropertiesBox(page, layer).ShowDialog(), edit, f => { f.Click("buttonOK"); return true; });
+			DialogResult result = UI.Run(() => new LayerPropertiesBox(page, layer).ShowDialog(), edit, f => { UI.Click(f, "buttonOK"); return true; });
 			Assert.Equal(DialogResult.OK, result);
 			Assert.Equal(("Moved", 7, 0, 64), (layer.Name, layer.Location.X, layer.Location.Y, layer.Opacity));
 		}
