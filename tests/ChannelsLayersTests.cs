@@ -37,17 +37,12 @@ namespace ImageGear.Windows.Forms.Tests
 			return new ImGearPageView { Page = page, Size = new Size(120, 90) };
 		}
 
-		/// <summary>A page loaded from a PNG of one colour.</summary>
-		static ImGearPage Solid(Color color, int width, int height)
+		/// <summary>A page of one colour.</summary>
+		static ImGearRasterPage Solid(Color color, int width, int height, params ImGearExtraChannelInfo[] extraChannels)
 		{
-			string path = UI.TempFile(".png");
-			using (Bitmap bmp = new Bitmap(width, height))
-			{
-				using (Graphics g = Graphics.FromImage(bmp)) g.Clear(color);
-				bmp.Save(path, ImageFormat.Png);
-			}
-			using (FileStream stream = File.OpenRead(path))
-				return ImGearFileFormats.LoadPage(stream, 0);
+			Bitmap bmp = new Bitmap(width, height);
+			using (Graphics g = Graphics.FromImage(bmp)) g.Clear(color);
+			return new ImGearRasterPage(bmp, extraChannels);
 		}
 
 		static void Later(Form f, string button)
@@ -59,8 +54,7 @@ namespace ImageGear.Windows.Forms.Tests
 		public void ExtraChannelsListTogglesAndRecolours()
 		{
 			OneBook();
-			ImGearRasterPage page = new ImGearRasterPage(20, 10, 2);
-			page.DIB.ExtraChannelInfo[0] = new ImGearSpotChannelInfo(Vendor, 12) { Name = "Ink" };
+			ImGearRasterPage page = Solid(Color.White, 20, 10, new ImGearSpotChannelInfo(Vendor, 12) { Name = "Ink" }, null);
 			ImGearPageView view = View(page);
 			view.Display.Channels[4].Visible = false;
 			int updates = 0;
@@ -104,12 +98,12 @@ namespace ImageGear.Windows.Forms.Tests
 				UI.Click(f, "btnOK");
 				return true;
 			});
-			Assert.Equal(new[] { "Ink", "Extra channel 2" }, rows);
+			Assert.Equal(new[] { "Ink", "" }, rows);
 			Assert.Equal(new[] { true, false }, checks);
 			Assert.False(view.Display.Channels[3].Visible);
 			Assert.True(updates > 0);
 			Assert.Equal(11, ((ImGearSpotChannelInfo)page.DIB.ExtraChannelInfo[0]).ColorID);
-			Assert.Equal(new[] { "Pure Red", "Extra channel 2" }, after);
+			Assert.Equal(new[] { "Pure Red", "" }, after);
 			Assert.True(messaged);
 		}
 
@@ -117,10 +111,9 @@ namespace ImageGear.Windows.Forms.Tests
 		public void ColourChoiceWritesBookOrTypedColourKeepingMaskAndOpacity()
 		{
 			OneBook();
-			ImGearRasterPage page = new ImGearRasterPage(8, 8, 1);
+			ImGearRasterPage page = Solid(Color.White, 8, 8, new ImGearMaskColorChannelInfo(ImGearMaskChannelModes.None,
+				new ImGearColorSpace(ImGearColorSpaceIDs.CMYK), Pixel(16, 0, 65535, 65535, 0)) { Name = "Mask", Opacity = 77 });
 			ImGearExtraChannelInfo[] infos = page.DIB.ExtraChannelInfo;
-			infos[0] = new ImGearMaskColorChannelInfo(ImGearMaskChannelModes.None,
-				new ImGearColorSpace(ImGearColorSpaceIDs.CMYK), Pixel(16, 0, 65535, 65535, 0)) { Name = "Mask", Opacity = 77 };
 			ImGearPageView view = View(page);
 			int updates = 0;
 			view.Invalidated += (s, e) => updates++;
@@ -240,7 +233,7 @@ namespace ImageGear.Windows.Forms.Tests
 				Assert.Equal(Color.Black.ToArgb(), shown.GetPixel(22, 2).ToArgb());
 			}
 
-			Assert.Throws<ArgumentException>(() => new ImGearLayersSwitching(View(new ImGearRasterPage(4, 4, 0))));
+			Assert.Throws<ArgumentException>(() => new ImGearLayersSwitching(View(Solid(Color.White, 4, 4))));
 		}
 
 		static void AssertNear(Color expected, Color actual)
@@ -253,7 +246,7 @@ namespace ImageGear.Windows.Forms.Tests
 		public void LayerPropertiesShowsTheLayerAndWritesItOnOkOnly()
 		{
 			ImGearLayeredPage page = new ImGearLayeredPage();
-			ImGearImageLayer layer = new ImGearImageLayer(new ImGearRasterPage(200, 100, 0))
+			ImGearImageLayer layer = new ImGearImageLayer(Solid(Color.White, 200, 100))
 				{ Name = "Top", Location = new ImGearPoint { X = 3, Y = 4 }, Opacity = 128 };
 			page.Layers.Add(layer);
 			string[] shown = null;

@@ -29,26 +29,25 @@ namespace ImageGear.Core
 			SetBitmap(bitmap);
 		}
 
-		/// <summary>A white 8-bit RGB page with extraChannels 8-bit extra channels after the colour channels; their
-		/// infos in DIB.ExtraChannelInfo start as Unknown, "Extra channel 1" and so on, until a program puts others there.</summary>
-		public ImGearRasterPage(int width, int height, int extraChannels)
-			: this(new Bitmap(width, height, PixelFormat.Format24bppRgb))
+		/// <summary>
+		/// A page of the bitmap's pixels with extra channels of 8 bits each (their pixels are 0), one
+		/// for each entry of extraChannels (the DIB keeps that array); none when it is null or empty.
+		/// </summary>
+		public ImGearRasterPage(Bitmap bitmap, ImGearExtraChannelInfo[] extraChannels)
+			: this(bitmap)
 		{
-			using (Graphics g = Graphics.FromImage(Bitmap))
-				g.Clear(Color.White);
-			ImGearExtraChannelInfo[] infos = new ImGearExtraChannelInfo[extraChannels];
-			int[] depths = new int[DIB.ChannelCount + extraChannels];
+			if (extraChannels == null || extraChannels.Length == 0) return;
+			// An entry left null is a channel of unknown kind.
+			for (int i = 0; i < extraChannels.Length; i++)
+				if (extraChannels[i] == null) extraChannels[i] = new ImGearExtraChannelInfo(ImGearExtraChannelType.Unknown);
+			int[] depths = new int[DIB.ChannelCount + extraChannels.Length];
 			DIB.ChannelDepths.CopyTo(depths, 0);
-			for (int i = 0; i < extraChannels; i++)
-			{
-				infos[i] = new ImGearExtraChannelInfo(ImGearExtraChannelType.Unknown) { Name = "Extra channel " + (i + 1) };
-				depths[DIB.ChannelCount + i] = 8;
-			}
-			DIB.ExtraChannelInfo = infos;
+			for (int i = DIB.ChannelCount; i < depths.Length; i++) depths[i] = 8;
 			DIB.ChannelDepths = depths;
 			DIB.ChannelCount = depths.Length;
-			DIB.BitDepth += 8 * extraChannels;
-			DIB.ColorSpace = new ImGearColorSpace(DIB.ColorSpace.Value, DIB.ColorSpace.ContainsAlpha, extraChannels > 0);
+			DIB.BitDepth += 8 * extraChannels.Length;
+			DIB.ColorSpace = new ImGearColorSpace(DIB.ColorSpace.Value, DIB.ColorSpace.ContainsAlpha, true);
+			DIB.ExtraChannelInfo = extraChannels;
 		}
 
 		public ImGearColorProfile ColorProfile { get; internal set; }
