@@ -34,7 +34,9 @@ namespace ImageGear.Windows.Forms.Tests
 
 		static ImGearPageView View(ImGearPage page)
 		{
-			return new ImGearPageView { Page = page, Size = new Size(120, 90) };
+			ImGearPageView view = new ImGearPageView { Page = page, Size = new Size(120, 90) };
+			view.CreateControl();
+			return view;
 		}
 
 		/// <summary>A page of one colour.</summary>
@@ -56,7 +58,8 @@ namespace ImageGear.Windows.Forms.Tests
 			OneBook();
 			ImGearRasterPage page = Solid(Color.White, 20, 10, new ImGearSpotChannelInfo(Vendor, 12) { Name = "Ink" }, null);
 			ImGearPageView view = View(page);
-			view.Display.Channels[4].Visible = false;
+			int start = page.DIB.ColorSpace.ExtraStartIndex;
+			view.Display.Channels[start + 1].Visible = false;
 			int updates = 0;
 			view.Invalidated += (s, e) => updates++;
 			string[] rows = null, after = null;
@@ -100,7 +103,7 @@ namespace ImageGear.Windows.Forms.Tests
 			});
 			Assert.Equal(new[] { "Ink", "" }, rows);
 			Assert.Equal(new[] { true, false }, checks);
-			Assert.False(view.Display.Channels[3].Visible);
+			Assert.False(view.Display.Channels[start].Visible);
 			Assert.True(updates > 0);
 			Assert.Equal(11, ((ImGearSpotChannelInfo)page.DIB.ExtraChannelInfo[0]).ColorID);
 			Assert.Equal(new[] { "Pure Red", "" }, after);

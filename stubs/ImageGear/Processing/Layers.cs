@@ -58,8 +58,6 @@ namespace ImageGear.Processing.Layers
 	/// <summary>A page made of layers, the first at the bottom. Its image (and DIB) is the one the last Flatten drew; none before.</summary>
 	public class ImGearLayeredPage : ImGearPage
 	{
-		ImGearRasterPage flat;
-
 		public ImGearLayeredPage()
 		{
 			Layers = new ImGearLayerCollection();
@@ -67,8 +65,8 @@ namespace ImageGear.Processing.Layers
 
 		public ImGearLayerCollection Layers { get; private set; }
 
-		/// <summary>The flattened pixels, or null before the first Flatten.</summary>
-		internal Bitmap Bitmap { get { return flat == null ? null : flat.Bitmap; } }
+		/// <summary>The image the last Flatten drew, or null before it; the display draws it.</summary>
+		internal ImGearRasterPage Flat { get; private set; }
 
 		/// <summary>Draws the visible image layers, bottom first, at their location and opacity into one
 		/// transparent ARGB image reaching from 0,0 to the farthest layer's right and bottom edge.</summary>
@@ -102,8 +100,8 @@ namespace ImageGear.Processing.Layers
 					}
 				}
 			}
-			flat = new ImGearRasterPage(result);
-			DIB = flat.DIB;
+			Flat = new ImGearRasterPage(result);
+			DIB = Flat.DIB;
 		}
 
 		/// <summary>The pixels of a visible image layer's page (a layered one by its last Flatten), else null.</summary>
@@ -112,8 +110,8 @@ namespace ImageGear.Processing.Layers
 			ImGearImageLayer imageLayer = layer as ImGearImageLayer;
 			if (imageLayer == null || !imageLayer.Visible || imageLayer.Image == null) return null;
 			if (imageLayer.Image is ImGearRasterPage) return ((ImGearRasterPage)imageLayer.Image).Bitmap;
-			if (imageLayer.Image is ImGearLayeredPage) return ((ImGearLayeredPage)imageLayer.Image).Bitmap;
-			return null;
+			ImGearLayeredPage layered = imageLayer.Image as ImGearLayeredPage;
+			return layered != null && layered.Flat != null ? layered.Flat.Bitmap : null;
 		}
 	}
 }
