@@ -1,12 +1,10 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ImageGear.Core;
 using ImageGear.Display;
-using ImageGear.Formats;
 using ImageGear.Processing.Layers;
 using Xunit;
 

@@ -301,7 +301,7 @@ namespace ImageGear.Display
 			graphics.SetClip(new Rectangle(0, 0, f.ClientWidth, f.ClientHeight), CombineMode.Intersect);
 			using (SolidBrush brush = new SolidBrush(Color.FromArgb(Background.Color.Red, Background.Color.Green, Background.Color.Blue)))
 				graphics.FillRectangle(brush, 0, 0, f.ClientWidth, f.ClientHeight);
-			ImGearRasterPage raster = page as ImGearRasterPage;
+			ImGearRasterPage raster = page as ImGearRasterPage ?? (page is Processing.Layers.ImGearLayeredPage ? ((Processing.Layers.ImGearLayeredPage)page).Flat : null);
 			if (raster != null && raster.Bitmap != null && f.Width > 0 && f.Height > 0)
 			{
 				// The whole page is drawn into the clip: libgdiplus honours nearest-neighbour only without a source rectangle.
