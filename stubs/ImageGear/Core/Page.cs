@@ -37,6 +37,9 @@ namespace ImageGear.Core
 			: this(bitmap)
 		{
 			if (extraChannels == null || extraChannels.Length == 0) return;
+			// An entry left null is a channel of unknown kind.
+			for (int i = 0; i < extraChannels.Length; i++)
+				if (extraChannels[i] == null) extraChannels[i] = new ImGearExtraChannelInfo(ImGearExtraChannelType.Unknown);
 			int[] depths = new int[DIB.ChannelCount + extraChannels.Length];
 			DIB.ChannelDepths.CopyTo(depths, 0);
 			for (int i = DIB.ChannelCount; i < depths.Length; i++) depths[i] = 8;
