@@ -172,7 +172,7 @@ namespace ImageGear.Windows.Forms.Tests
 				magnifier.ShapeType = ImGearMagnifierShapeType.Ellipse;
 
 				Mouse(view, "Down", MouseButtons.Left, 100, 80);
-				Form popup = (Form)typeof(ImGearMagnifier).GetField("popupForm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(magnifier);
+				Form popup = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "MagnifierPopUp" && f.Visible);
 				PictureBox picture = popup.Find<PictureBox>("pictureBox");
 				Assert.True(popup.Visible);
 				Assert.True(picture.Visible);
