@@ -417,6 +417,7 @@ namespace ImageGear.Display
 			}
 			f.OffsetX = Offset(f.ClientWidth - f.Width, (int)Layout.Alignment.Horizontal);
 			f.OffsetY = Offset(f.ClientHeight - f.Height, (int)Layout.Alignment.Vertical);
+			// The scroll position follows the layout: it stays within 0..(page - client).
 			scrollX = Math.Max(0, Math.Min(scrollX, f.Width - f.ClientWidth));
 			scrollY = Math.Max(0, Math.Min(scrollY, f.Height - f.ClientHeight));
 			return f;
