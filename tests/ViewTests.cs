@@ -1,10 +1,12 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ImageGear.Core;
 using ImageGear.Display;
+using ImageGear.Formats;
 using Xunit;
 
 namespace ImageGear.Windows.Forms.Tests
@@ -19,8 +21,14 @@ namespace ImageGear.Windows.Forms.Tests
 				for (int x = 0; x < width; x++)
 					bmp.SetPixel(x, y, Block(x, y));
 			bmp.SetPixel(dot.X, dot.Y, Color.Black);
-			ConstructorInfo ctor = typeof(ImGearRasterPage).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Bitmap) }, null);
-			return (ImGearPage)ctor.Invoke(new object[] { bmp });
+			string path = UI.TempFile(".png");
+			bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+			try
+			{
+				using (FileStream stream = File.OpenRead(path))
+					return ImGearFileFormats.LoadPage(stream, 0);
+			}
+			finally { File.Delete(path); }
 		}
 
 		static Color Block(int x, int y)
