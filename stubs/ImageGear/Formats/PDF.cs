@@ -27,10 +27,10 @@ namespace ImageGear.Formats.PDF
 		PDF_X_3,
 	}
 
-	/// <summary>A node of a preflight report; Records holds its child nodes, or is null.</summary>
+	/// <summary>A node of a preflight report; Records holds its child nodes, or is null. A program builds one from what its PDF engine found.</summary>
 	public class ImGearPDFPreflightReport
 	{
-		internal ImGearPDFPreflightReport(string description, ImGearPDFPreflightReport[] records)
+		public ImGearPDFPreflightReport(string description, ImGearPDFPreflightReport[] records)
 		{
 			Description = description;
 			Records = records;
