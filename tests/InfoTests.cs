@@ -207,10 +207,10 @@ namespace ImageGear.Windows.Forms.Tests
 				shown = new[] { "tagName", "formatName", "identifier", "valueNativeTypes", "valueItemsCount", "valueData", "ignoredOnSave" }
 					.Select(n => Text(f, n)).ToArray();
 				f.Find<TextBox>("valueData").Text = "12";
-				f.Click("update");
+				UI.Click(f, "update");
 				f.Find<TextBox>("valueData").Text = "twelve";
 				// Update shows a modal message: pressed after this tick, so the next step can close it.
-				f.BeginInvoke((Action)(() => f.Click("update")));
+				f.BeginInvoke((Action)(() => UI.Click(f, "update")));
 				return true;
 			}, f =>
 			{
@@ -255,9 +255,9 @@ namespace ImageGear.Windows.Forms.Tests
 			UI.Run(() => ImGearWinForms.ShowWarningInfo(null), f =>
 			{
 				before = Rows(f);
-				f.Click("buttonClear");
+				UI.Click(f, "buttonClear");
 				after = Rows(f);
-				f.Click("buttonClose");
+				UI.Click(f, "buttonClose");
 				return true;
 			});
 			Assert.Equal(new[] { "FileFormatInvalid: odd header", "MetadataNotFound: no Exif" }, before);

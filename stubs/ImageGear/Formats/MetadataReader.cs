@@ -83,6 +83,20 @@ namespace ImageGear.Formats
 			head.Child = root.Children.List.Count > 0 ? root : null;
 		}
 
+		/// <summary>The document's metadata: a tree named after the format holding each page's nodes under "Page n".</summary>
+		public static void Fill(ImGearDocument document, IImGearFormat format)
+		{
+			ImGearMetadataTree root = new ImGearMetadataTree(0, format.FullName, format.FullName);
+			for (int i = 0; i < document.Pages.Count; i++)
+			{
+				ImGearMetadataTree page = new ImGearMetadataTree(i, "Page " + (i + 1), format.FullName);
+				ImGearMetadataTree pageRoot = document.Pages[i].Metadata.Child as ImGearMetadataTree;
+				if (pageRoot != null) page.Children.List.AddRange(pageRoot.Children.List);
+				root.Children.List.Add(page);
+			}
+			document.Metadata.Child = root;
+		}
+
 		static void AddTags(ImGearMetadataNodeCollection nodes, TiffIfd ifd, string formatName)
 		{
 			foreach (TiffTag tag in ifd.Tags)
