@@ -188,6 +188,16 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal(new[] { "10", "6", "24", "RGB", "[8, 8, 8]", "Unsigned", "Pixels Per Centimeter",
 				300.0.ToString("0.00"), 150.0.ToString("0.00") }, shown);
 			Assert.True(preview);
+
+			// A BMP's resolution comes from its header (System.Drawing reports none under Mono).
+			ImGearPage bmp = LoadPage(UI.Image(".bmp"));
+			UI.Run(() => ImGearWinForms.ShowPageInfo(null, bmp), f =>
+			{
+				shown = new[] { "resolutionUnits", "hResolution" }.Select(n => Text(f, n)).ToArray();
+				f.Close();
+				return true;
+			});
+			Assert.Equal(new[] { "Pixels Per Meter", 3780.0.ToString("0.00") }, shown);
 		}
 
 		[Fact]

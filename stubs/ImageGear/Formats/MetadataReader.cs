@@ -34,7 +34,7 @@ namespace ImageGear.Formats
 			}
 		}
 
-		/// <summary>Fills page.Metadata from the file in stream (a TIFF's resolution tags also set the DIB's resolution);
+		/// <summary>Fills page.Metadata from the file in stream (a TIFF's resolution tags and a BMP's header also set the DIB's resolution);
 		/// leaves the stream where it was.</summary>
 		public static void Fill(ImGearPage page, Stream stream, int pageIndex, IImGearFormat format)
 		{
@@ -77,6 +77,9 @@ namespace ImageGear.Formats
 						int bmp = data.Length >= 34 ? BitConverter.ToInt32(data, 30) : 0;
 						head.Common.Compression = bmp == 1 || bmp == 2 ? ImGearCompressions.Rle : bmp == 4 ? ImGearCompressions.Jpeg
 							: bmp == 5 ? ImGearCompressions.Deflate : ImGearCompressions.None;
+						// System.Drawing reports no DPI for a BMP; its header holds pixels per meter.
+						if (data.Length >= 46 && BitConverter.ToInt32(data, 14) >= 40 && BitConverter.ToInt32(data, 38) > 0 && BitConverter.ToInt32(data, 42) > 0)
+							page.DIB.ImageResolution = new ImGearResolution(BitConverter.ToInt32(data, 38), 1, BitConverter.ToInt32(data, 42), 1, ImGearResolutionUnits.PelsPerMeter);
 						break;
 				}
 			}
