@@ -493,16 +493,18 @@ namespace ImageGear.Windows.Forms {
 		}
 
 		private void ExposureChanged(object sender, EventArgs e) {
-			// The parsed value goes straight into the transformation field. The range is -5 to 5,
-			// added to BaselineExposure when the tone curve is built.
-			if(trackToneChanges && ParseNumber(exposure.Text, -5, 5, out currTransformation.Exposure)) {
+			// Text that does not parse is ignored, so the last valid exposure stays in effect. The
+			// range is -5 to 5, added to BaselineExposure when the tone curve is built.
+			if(trackToneChanges && ParseNumber(exposure.Text, -5, 5, out double exposureValue)) {
+				currTransformation.Exposure	 = exposureValue;
 				UpdatePreviewBox();
 			}
 		}
 
 		private void ShadowsChanged(object sender, EventArgs e) {
-			// Shadows is clamped to 0 to 100.
-			if(trackToneChanges && ParseNumber(shadows.Text, 0, 100, out currTransformation.Shadows)) {
+			// Shadows is clamped to 0 to 100; text that does not parse is ignored.
+			if(trackToneChanges && ParseNumber(shadows.Text, 0, 100, out double shadowsValue)) {
+				currTransformation.Shadows	 = shadowsValue;
 				UpdatePreviewBox();
 			}
 		}
