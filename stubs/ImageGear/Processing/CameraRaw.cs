@@ -89,9 +89,10 @@ namespace ImageGear.Processing
 		static void Locus(double temperature, out double u, out double v, out double nu, out double nv)
 		{
 			LocusUV(temperature, out u, out v);
-			double u2, v2;
-			LocusUV(temperature * 1.001, out u2, out v2);
-			double tu = u2 - u, tv = v2 - v, length = Math.Sqrt(tu * tu + tv * tv);
+			double u1, v1, u2, v2;
+			LocusUV(temperature / 1.0001, out u1, out v1);
+			LocusUV(temperature * 1.0001, out u2, out v2);
+			double tu = u2 - u1, tv = v2 - v1, length = Math.Sqrt(tu * tu + tv * tv);
 			// This normal points above the locus, towards green.
 			nu = tv / length;
 			nv = -tu / length;
@@ -207,7 +208,7 @@ namespace ImageGear.Processing
 		/// <summary>The calibration for the white point: weighted by inverse temperature between the two illuminants' temperatures.</summary>
 		static double[,] Interpolate(double[,] matrix1, ImGearIlluminant illuminant1, double[,] matrix2, ImGearIlluminant illuminant2, double[] whiteXY)
 		{
-			if (matrix1 == null && matrix2 == null) return Invert(XYZToSRGB);
+			if (matrix1 == null && matrix2 == null) return XYZToSRGB;
 			if (matrix1 == null) return Check(matrix2);
 			if (matrix2 == null) return Check(matrix1);
 			double inverse = 1 / new ImGearWhiteBalance(whiteXY).Temperature;
