@@ -1,5 +1,6 @@
 // Stand-in for the ImageGear imaging SDK: the camera-raw (DNG) format's metadata and its loader's processing.
 using System;
+using System.IO;
 using ImageGear.Core;
 using ImageGear.Processing;
 
@@ -13,8 +14,15 @@ namespace ImageGear.Formats
 		public const string LowLevel = "ApplyLowLevelProcessing", ColorSpace = "ApplyColorSpaceConversion", Tone = "ApplyToneCorrection";
 		const double DefaultShadows = 5;
 
-		public static bool Is(TiffIfd ifd)
+		/// <summary>Whether the stream holds a TIFF whose first IFD has DNGVersion; leaves the stream where it was.</summary>
+		public static bool Matches(Stream stream)
 		{
+			long start = stream.Position;
+			byte[] head = new byte[8];
+			int read = stream.Read(head, 0, head.Length);
+			stream.Position = start;
+			if (read < head.Length || !TiffTags.IsTiff(head)) return false;
+			TiffIfd ifd = TiffTags.ReadPage(stream, 0);
 			return ifd != null && ifd.Find(Version) != null;
 		}
 
@@ -29,7 +37,7 @@ namespace ImageGear.Formats
 			};
 		}
 
-		/// <summary>Puts the colour tags into the page's metadata (the Exif sub-tree, when the file has any of them) and processes its pixels.</summary>
+		/// <summary>Puts the colour tags into the page's metadata tree (as the Exif sub-tree, when the file has any of them) and processes its pixels.</summary>
 		public static void Load(ImGearRasterPage page, TiffIfd ifd, IImGearFormat filter)
 		{
 			ImGearMetadataTree exif = new ImGearMetadataTree((int)ImGearDCRAWTagIDs.Exif, "Exif", "DNG");
@@ -43,13 +51,11 @@ namespace ImageGear.Formats
 				exif.Children.List.Add(new ImGearMetadataLeaf((int)id, id.ToString(), "DNG",
 					data is ushort ? ImGearNativeDataTypes.USHORT : ImGearNativeDataTypes.RAT_U32, data));
 			}
+			ImGearMetadataTree root = page.Metadata.Child as ImGearMetadataTree;
+			if (root == null)
+				page.Metadata.Child = root = new ImGearMetadataTree(0, filter.FullName, filter.FullName);
 			if (exif.Children.List.Count > 0)
-			{
-				ImGearMetadataTree root = page.Metadata.Child as ImGearMetadataTree;
-				if (root == null)
-					page.Metadata.Child = root = new ImGearMetadataTree(0, "DNG", "DNG");
 				root.Children.List.Add(exif);
-			}
 
 			if (On(filter, LowLevel))
 				ScaleLevels(page, Number(ifd, BlackLevel, 0), Number(ifd, WhiteLevel, 255));
