@@ -54,7 +54,11 @@ namespace ImageGear.Formats
 			ImGearMetadataTree root = page.Metadata.Child as ImGearMetadataTree;
 			if (root == null)
 				page.Metadata.Child = root = new ImGearMetadataTree(0, filter.FullName, filter.FullName);
-			if (exif.Children.List.Count > 0)
+			// The tags join an Exif sub-tree the page already has (a TIFF's Exif IFD), else make one.
+			ImGearMetadataTree existing = root.Children.LookUp(ImGearDCRAWTagIDs.Exif) as ImGearMetadataTree;
+			if (existing != null)
+				existing.Children.List.AddRange(exif.Children.List);
+			else if (exif.Children.List.Count > 0)
 				root.Children.List.Add(exif);
 
 			if (On(filter, LowLevel))
