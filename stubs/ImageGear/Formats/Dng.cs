@@ -40,7 +40,7 @@ namespace ImageGear.Formats
 		/// <summary>Puts the colour tags into the page's metadata tree (as the Exif sub-tree, when the file has any of them) and processes its pixels.</summary>
 		public static void Load(ImGearRasterPage page, TiffIfd ifd, IImGearFormat filter)
 		{
-			ImGearMetadataTree exif = new ImGearMetadataTree((int)ImGearDCRAWTagIDs.Exif, "Exif", "DNG");
+			ImGearMetadataTree exif = new ImGearMetadataTree((int)ImGearDCRAWTagIDs.Exif, "Exif", filter.FullName);
 			foreach (ImGearDCRAWTagIDs id in new[] { ImGearDCRAWTagIDs.Illuminant1, ImGearDCRAWTagIDs.Illuminant2, ImGearDCRAWTagIDs.CameraCalibration1,
 				ImGearDCRAWTagIDs.CameraCalibration2, ImGearDCRAWTagIDs.AsShotWhiteXY, ImGearDCRAWTagIDs.BaselineExposure })
 			{
@@ -48,7 +48,7 @@ namespace ImageGear.Formats
 				if (tag == null) continue;
 				object data = id == ImGearDCRAWTagIDs.Illuminant1 || id == ImGearDCRAWTagIDs.Illuminant2 ? (object)(ushort)tag.Numbers()[0] : Rationals(tag);
 				if (id == ImGearDCRAWTagIDs.BaselineExposure) data = ((ImGearRationalInt[])data)[0];
-				exif.Children.List.Add(new ImGearMetadataLeaf((int)id, id.ToString(), "DNG",
+				exif.Children.List.Add(new ImGearMetadataLeaf((int)id, id.ToString(), filter.FullName,
 					data is ushort ? ImGearNativeDataTypes.USHORT : ImGearNativeDataTypes.RAT_U32, data));
 			}
 			ImGearMetadataTree root = page.Metadata.Child as ImGearMetadataTree;
