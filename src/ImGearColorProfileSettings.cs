@@ -490,9 +490,9 @@ namespace ImageGear.Windows.Forms
 
 		private void ApplySettings()
 		{
-			// The Enable setting is read from the check box, not from m_Enable; the two are kept
-			// equal by the CheckedChanged handler.
-			ImGearColorProfileManager.EnableProfiles = chkEnableProfiles.Checked;
+			// The Enable setting is read from m_Enable, which the CheckedChanged handler keeps
+			// equal to the check box and Cancel restores.
+			ImGearColorProfileManager.EnableProfiles = m_Enable;
 			// Each profile is reloaded from disk on every apply, and a failing file shows its own
 			// message without stopping the other settings.
 			SetRgbProfile(m_RGBProfilePath);
@@ -556,7 +556,7 @@ namespace ImageGear.Windows.Forms
 		{
 			// Private profile functions.
 			[DllImport("Kernel32.dll", EntryPoint = "GetPrivateProfileString", CharSet = CharSet.Auto)]
-			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, string sString, int iSize, string sFile);
+			public static extern int GetPrivateProfileString(string sSection, string sKey, string sDefault, System.Text.StringBuilder sString, int iSize, string sFile);
 			[DllImport("Kernel32.dll", EntryPoint = "WritePrivateProfileString", CharSet = CharSet.Auto)]
 			public static extern bool WritePrivateProfileString(string sSection, string sKey, string sString, string sFile);
 		}
@@ -573,12 +573,10 @@ namespace ImageGear.Windows.Forms
 
 		private static string GetIniString(string key, string defaultValue)
 		{
-			// A 255-character buffer is passed as a string for the native call to fill; the text
-			// ends at the first null character.
-			string buffer = new String(' ', 255);
+			// A 255-character buffer is passed for the native call to fill.
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder(255);
 			Win32.GetPrivateProfileString(IniSection, key, defaultValue, buffer, 255, GetINIFileName());
-			int null_position = buffer.IndexOf('\0');
-			return buffer.Remove(null_position, buffer.Length-null_position);
+			return buffer.ToString();
 		}
 
 		/// <summary>
