@@ -31,10 +31,10 @@ namespace ImageGear.Windows.Forms.Thumbnails
 	/// </remarks>
 	public class ImGearThumbnailCtl : System.Windows.Forms.UserControl, IImGearThumbnailCtl
 	{
-		private System.Drawing.Color selectionBackColor;
-		private System.Drawing.Color selectionForeColor;
-		private System.Drawing.Color highlightBackColor;
-		private System.Drawing.Color highlightForeColor;
+		private System.Drawing.Color selectionBackColor = System.Drawing.SystemColors.Highlight;
+		private System.Drawing.Color selectionForeColor = System.Drawing.SystemColors.HighlightText;
+		private System.Drawing.Color highlightBackColor = System.Drawing.SystemColors.Highlight;
+		private System.Drawing.Color highlightForeColor = System.Drawing.SystemColors.HighlightText;
 		private bool vertScrollBar;
         private bool autoFocus;
         private IComparer sortComparer;
@@ -1129,6 +1129,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
 
 			private void item_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 			{
+				if (autoFocus)
+					((ImGearThumbnailItem)sender).Focus();
 				// Every dragged item goes into the data object. If the drop results in Move, Drag
 				// removes the items from the list, and the grid is relaid out.
 				if (dragDropItems.Drag(this, items, GetSelectedItems()))

@@ -395,9 +395,9 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					}
 					
 					bitDepth = myPage.DIB.BitDepth;
-					// Size in bits, not bytes. Example: 24-bit 1000x1000 gives 24,000,000. This is
-					// an int, so it overflows once the product passes int.MaxValue.
-					imageSize = myPage.DIB.BitDepth * myPage.DIB.Width * myPage.DIB.Height;
+					// Size in bytes, each row rounded up to whole bytes. Example: 24-bit 1000x1000
+					// gives 3,000,000. This is an int, so it overflows past int.MaxValue bytes.
+					imageSize = (int)(((long)myPage.DIB.BitDepth * myPage.DIB.Width + 7) / 8 * myPage.DIB.Height);
 				}
 			}
 

@@ -19,24 +19,29 @@ namespace ImageGear.ART
 		IncludeGroupList = 2,
 	}
 
-	/// <summary>The annotations of one page.</summary>
+	/// <summary>The annotations of one page; without an annotation engine it holds no marks.</summary>
 	public class ImGearARTPage
 	{
-		internal ImGearARTPage() { }
+		/// <summary>An empty annotation page, for a program to hand to what takes one (e.g. a thumbnail item's ArtPage).</summary>
+		public ImGearARTPage() { }
 	}
 
 	public static class ImGearART
 	{
-		/// <summary>The page's annotations, or null when it has none; without an annotation engine no page has any.</summary>
+		/// <summary>The annotation page set on the page, or null when none is. No loader here reads annotations
+		/// (no annotation engine), so no page carries one.</summary>
 		public static ImGearARTPage LoadPage(ImGearPage page)
 		{
 			return null;
 		}
 
-		/// <summary>A new page: page with the annotations of artPage drawn into it; groupList names the groups to include, or is null.</summary>
+		/// <summary>page with the marks of artPage drawn into it; groupList names the groups to include, or is null.
+		/// An ART page here holds no marks (no annotation engine), so the page comes back as it is.</summary>
 		public static ImGearPage BurnIn(ImGearPage page, ImGearARTPage artPage, ImGearARTBurnInOptions options, string[] groupList)
 		{
-			throw new NotImplementedException();
+			if (page == null)
+				throw new ArgumentNullException("page");
+			return page;
 		}
 	}
 }
