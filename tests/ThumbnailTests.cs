@@ -33,22 +33,36 @@ namespace ImageGear.Windows.Forms.Tests
 			return UI.Run(() => ImGearWinForms.SelectFileToLoad(null, "Load", false), f => UI.FileDialog(f, path));
 		}
 
+		// A TIFF of uncompressed RGB pages 40x30, 21x30, 22x30 ..., written byte by byte
+		// (libgdiplus cannot add frames to a TIFF).
 		static string Tiff(int pages)
 		{
 			string path = UI.TempFile(".tif");
-			ImageCodecInfo codec = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Tiff.Guid);
-			EncoderParameters multi = new EncoderParameters(1);
-			multi.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.MultiFrame);
-			Bitmap first = new Bitmap(UI.Image(".png", 40, 30));
-			first.Save(path, codec, multi);
-			for (int i = 1; i < pages; i++)
+			using (BinaryWriter w = new BinaryWriter(File.Create(path)))
 			{
-				multi.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
-				first.SaveAdd(new Bitmap(UI.Image(".png", 20 + i, 30)), multi);
+				w.Write(new byte[] { 0x49, 0x49, 42, 0 });
+				for (int i = 0; i < pages; i++)
+				{
+					int width = i == 0 ? 40 : 20 + i, height = 30, pixels = (int)w.BaseStream.Position + 4;
+					int extra = pixels + width * height * 3;
+					w.Write(extra + 6 + 16);
+					for (int n = 0; n < width * height; n++)
+						w.Write(new byte[] { 200, (byte)(i * 60), 40 });
+					w.Write(new short[] { 8, 8, 8 }.SelectMany(BitConverter.GetBytes).ToArray());
+					w.Write(new[] { 72, 1, 72, 1 }.SelectMany(BitConverter.GetBytes).ToArray());
+					int[][] tags = { new[] { 256, 4, 1, width }, new[] { 257, 4, 1, height }, new[] { 258, 3, 3, extra },
+						new[] { 259, 3, 1, 1 }, new[] { 262, 3, 1, 2 }, new[] { 273, 4, 1, pixels }, new[] { 277, 3, 1, 3 },
+						new[] { 278, 4, 1, height }, new[] { 279, 4, 1, width * height * 3 },
+						new[] { 282, 5, 1, extra + 6 }, new[] { 283, 5, 1, extra + 14 }, new[] { 296, 3, 1, 2 } };
+					w.Write((short)tags.Length);
+					foreach (int[] t in tags)
+					{
+						w.Write((short)t[0]); w.Write((short)t[1]); w.Write(t[2]); w.Write(t[3]);
+					}
+					if (i == pages - 1)
+						w.Write(0);
+				}
 			}
-			multi.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long)EncoderValue.Flush);
-			first.SaveAdd(multi);
-			first.Dispose();
 			return path;
 		}
 
@@ -389,7 +403,9 @@ namespace ImageGear.Windows.Forms.Tests
 					Mouse(view, "MouseUp", MouseButtons.Right);
 					return true;
 				});
-				Assert.Equal(new Size(a.Thumbnail.Width * 2, a.Thumbnail.Height * 2), size);
+				// Mono gives a window a minimum width, so only the height is exact
+				Assert.Equal(a.Thumbnail.Height * 2, size.Height);
+				Assert.True(size.Width >= a.Thumbnail.Width * 2);
 				Assert.Same(a.Page, shown);
 				Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Name == "ThumbnailMagnifier");
 
@@ -430,19 +446,20 @@ namespace ImageGear.Windows.Forms.Tests
 				source.FileAppend(Select(path));
 				source.PageAppend(Page(20, 20), "memory");
 				source.DragDropOptions = ImGearDragDropOptions.DragDrop;
+				// while the drag runs (Mono's X11 drag loop), look at what it carries, drop it, then release the button
 				object dragged = null;
-				source.QueryContinueDrag += (s, e) =>
+				Timer drop = new Timer { Interval = 100 };
+				drop.Tick += (s, e) =>
 				{
-					if (dragged == null)
-					{
-						object dnd = X11.GetField("Dnd", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-						object data = dnd.GetType().GetField("drag_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dnd);
-						dragged = data.GetType().GetField("Data").GetValue(data);
-						Raise(source, "DragDrop", Drop(dragged));
-						Raise(target, "DragDrop", Drop(dragged));
-					}
-					e.Action = DragAction.Cancel;
+					drop.Stop();
+					object dnd = X11.GetField("Dnd", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+					object data = dnd.GetType().GetField("drag_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dnd);
+					dragged = data.GetType().GetField("Data").GetValue(data);
+					Raise(source, "DragDrop", Drop(dragged));
+					Raise(target, "DragDrop", Drop(dragged));
+					dnd.GetType().GetMethod("HandleButtonUpMsg", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dnd, null);
 				};
+				drop.Start();
 				Held(MouseButtons.Left);
 				try
 				{
@@ -468,13 +485,14 @@ namespace ImageGear.Windows.Forms.Tests
 			ImGearThumbnailCtl ctl = Host(out Form form);
 			try
 			{
-				ctl.FileAppend(Select(path));
+				ImGearLoadingSelection bmp = Select(path);
+				ctl.FileAppend(bmp);
 				ctl.FileAppend(selection);
 				ImGearThumbnailItem item = ctl.Item(0);
 				Assert.Equal(24, item.BitDepth);
 				Assert.Equal(41 * 3 * 30, item.ImageSize);
 				Assert.Equal(path, item.Source.File.Path);
-				Assert.NotEqual(ImGearFormats.UNKNOWN, item.Format);
+				Assert.Equal(bmp.Format, item.Format);
 				Assert.NotSame(item.Page, item.Page);
 				Assert.Equal(41, item.Page.DIB.Width);
 				Assert.True(item.Thumbnail.Width > item.Thumbnail.Height);
