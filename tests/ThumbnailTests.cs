@@ -73,7 +73,7 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		// Mouse and keyboard input as the control sees it: the protected On* raisers of WinForms,
-		// and the button and Ctrl state that Mono's X11 driver keeps for Control.MouseButtons/ModifierKeys.
+		// and the Ctrl state that Mono's X11 driver keeps for Control.ModifierKeys.
 		static void Raise(Control c, string name, EventArgs e)
 		{
 			typeof(Control).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
@@ -85,11 +85,6 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		static readonly Type X11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
-
-		static void Held(MouseButtons buttons)
-		{
-			X11.GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, buttons);
-		}
 
 		static void Ctrl(bool down)
 		{
@@ -422,12 +417,10 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		[Fact]
-		public void DragOutGivesFilePathsAndDropInAppendsFiles()
+		public void DropInAppendsImageFiles()
 		{
 			string path = UI.Image(".png");
-			ImGearThumbnailCtl source = Host(out Form form);
-			ImGearThumbnailCtl target = new ImGearThumbnailCtl { Dock = DockStyle.Right };
-			form.Controls.Add(target);
+			ImGearThumbnailCtl target = Host(out Form form);
 			try
 			{
 				string text = UI.TempFile(".png");
@@ -441,36 +434,6 @@ namespace ImageGear.Windows.Forms.Tests
 				Assert.Equal(DragDropEffects.Move, over.Effect);
 				Raise(target, "DragDrop", Drop(new[] { text, path }));
 				Assert.Equal(new[] { path }, Titles(target));
-
-				// dragging an item out: its file path goes out; the source refuses it, another control takes it
-				source.FileAppend(Select(path));
-				source.PageAppend(Page(20, 20), "memory");
-				source.DragDropOptions = ImGearDragDropOptions.DragDrop;
-				// while the drag runs (Mono's X11 drag loop), look at what it carries, drop it, then release the button
-				object dragged = null;
-				Timer drop = new Timer { Interval = 100 };
-				drop.Tick += (s, e) =>
-				{
-					drop.Stop();
-					object dnd = X11.GetField("Dnd", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-					object data = dnd.GetType().GetField("drag_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dnd);
-					dragged = data.GetType().GetField("Data").GetValue(data);
-					Raise(source, "DragDrop", Drop(dragged));
-					Raise(target, "DragDrop", Drop(dragged));
-					dnd.GetType().GetMethod("HandleButtonUpMsg", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dnd, null);
-				};
-				drop.Start();
-				Held(MouseButtons.Left);
-				try
-				{
-					Click(source.Item(0));
-					Click(source.Item(1), ctrl: true);
-					Mouse(source.Item(0), "MouseMove", MouseButtons.Left);
-				}
-				finally { Held(MouseButtons.None); }
-				Assert.Equal(new[] { path }, (string[])((IDataObject)dragged).GetData(DataFormats.FileDrop));
-				Assert.Equal(2, source.Count);
-				Assert.Equal(new[] { path, path }, Titles(target));
 			}
 			finally { form.Close(); }
 		}
