@@ -24,20 +24,6 @@ namespace ImageGear.Windows.Forms.Tests
 			return FilterBox(f).Items.Cast<object>().Select(i => i.ToString()).ToArray();
 		}
 
-		/// <summary>
-		/// Fills Mono's file dialog with a path and the filter whose label starts with filter, and presses its
-		/// button after the step, so that a question it asks (replace the file?) can be answered by a next step.
-		/// </summary>
-		static bool FileDialog(Form f, string path, string filter)
-		{
-			if (!IsFileDialog(f)) return false;
-			FilterBox(f).SelectedIndex = Array.FindIndex(FilterItems(f), i => i.StartsWith(filter));
-			UI.All<ComboBox>(f).Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
-			Button button = UI.All<Button>(f).First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save");
-			f.BeginInvoke((Action)button.PerformClick);
-			return true;
-		}
-
 		static bool CancelFileDialog(Form f)
 		{
 			if (!f.GetType().FullName.Contains("CommonDialog")) return false;
@@ -111,7 +97,7 @@ namespace ImageGear.Windows.Forms.Tests
 					f.BeginInvoke((Action)(() => UI.Click(f, "browse")));
 					return true;
 				},
-				f => FileDialog(f, path, filter),
+				f => UI.FileDialog(f, path, filter),
 				ConfirmOverwrite,
 				f =>
 				{
@@ -147,13 +133,13 @@ namespace ImageGear.Windows.Forms.Tests
 			{
 				if (!f.GetType().FullName.Contains("CommonDialog")) return false;
 				items = FilterItems(f);
-				return FileDialog(f, png, "Portable Network Graphics");
+				return UI.FileDialog(f, png, "Portable Network Graphics");
 			});
 			Assert.Equal(Labels(ImGearFileFormats.Filters.Select(x => x.FullName + " (" + x.DefaultExtension + ")").ToArray()), items);
 			Assert.Equal(png, chosen.File.Path);
 			Assert.Equal(ImGearFormats.PNG, chosen.Format);
 
-			chosen = UI.Run(() => ImGearWinForms.SelectFileToLoad(null, "Open", false), f => FileDialog(f, png, "All Files"));
+			chosen = UI.Run(() => ImGearWinForms.SelectFileToLoad(null, "Open", false), f => UI.FileDialog(f, png, "All Files"));
 			Assert.Equal(ImGearFormats.UNKNOWN, chosen.Format);
 			Assert.Null(UI.Run(() => ImGearWinForms.SelectLocalFileToLoad(null, "Open"), CancelFileDialog));
 		}
@@ -191,16 +177,16 @@ namespace ImageGear.Windows.Forms.Tests
 			{
 				if (!IsFileDialog(f)) return false;
 				items = FilterItems(f);
-				return FileDialog(f, target, "JPEG");
+				return UI.FileDialog(f, target, "JPEG");
 			});
 			Assert.Equal(Labels(ImGearFileFormats.GetSavingFormats(page, ImGearRasterConversionModes.Never)
 				.Where(x => x != ImGearSavingFormats.UNKNOWN).Select(x => ImGearFileFormats.GetSavingFilter(x).Split('|')[0]).ToArray()), items);
 			Assert.Equal(target, chosen.File.Path);
 			Assert.Equal(ImGearSavingFormats.JPG, chosen.Format);
 
-			chosen = UI.Run(() => ImGearWinForms.SelectLocalFileToSave(null, "Save", page, ImGearRasterConversionModes.Always), f => FileDialog(f, target, "Tagged"));
+			chosen = UI.Run(() => ImGearWinForms.SelectLocalFileToSave(null, "Save", page, ImGearRasterConversionModes.Always), f => UI.FileDialog(f, target, "Tagged"));
 			Assert.Equal(ImGearSavingFormats.TIF, chosen.Format);
-			chosen = UI.Run(() => ImGearWinForms.SelectFileToSave(null, "Save", page, false), f => FileDialog(f, target, "All Files"));
+			chosen = UI.Run(() => ImGearWinForms.SelectFileToSave(null, "Save", page, false), f => UI.FileDialog(f, target, "All Files"));
 			Assert.Equal(ImGearSavingFormats.UNKNOWN, chosen.Format);
 			Assert.Null(UI.Run(() => ImGearWinForms.SelectLocalFileToSave(null, "Save", page), CancelFileDialog));
 		}
@@ -228,12 +214,12 @@ namespace ImageGear.Windows.Forms.Tests
 		public void ArtFileDialogsGiveTheTypeOfTheChosenFilter()
 		{
 			string art = UI.TempFile(".art");
-			ImGearARTSavingSelection saving = UI.Run(() => ImGearWinForms.SelectLocalARTFileToSave(null, "Save"), f => FileDialog(f, art, "WANG"));
+			ImGearARTSavingSelection saving = UI.Run(() => ImGearWinForms.SelectLocalARTFileToSave(null, "Save"), f => UI.FileDialog(f, art, "WANG"));
 			Assert.Equal(art, saving.File.Path);
 			Assert.Equal(ImGearARTSaveType.Wang, saving.Format);
 
 			File.WriteAllText(art, "");
-			ImGearARTLoadingSelection loading = UI.Run(() => ImGearWinForms.SelectLocalARTFileToLoad(null, "Open"), f => FileDialog(f, art, "Legacy"));
+			ImGearARTLoadingSelection loading = UI.Run(() => ImGearWinForms.SelectLocalARTFileToLoad(null, "Open"), f => UI.FileDialog(f, art, "Legacy"));
 			Assert.Equal(art, loading.File.Path);
 			Assert.Equal(ImGearARTSaveType.Legacy, loading.Format);
 		}

@@ -65,15 +65,20 @@ namespace ImageGear.Windows.Forms.Tests
 			parent.Find<Button>(name).PerformClick();
 		}
 
-		/// <summary>Fills Mono's file dialog (a CommonDialog form) with a path and presses its button.</summary>
-		public static bool FileDialog(Form f, string path, int filterIndex = 0)
+		/// <summary>
+		/// Fills Mono's file dialog (a CommonDialog form) with a path and, if given, the filter whose label
+		/// starts with filter, and presses its button after the step, so that a question it asks (replace the
+		/// file?) can be answered by a next step.
+		/// </summary>
+		public static bool FileDialog(Form f, string path, string filter = null)
 		{
 			if (!f.GetType().FullName.Contains("CommonDialog")) return false;
 			ComboBox[] boxes = All<ComboBox>(f).Where(c => c.GetType() == typeof(ComboBox)).ToArray();
-			if (filterIndex > 0)
-				boxes.Last().SelectedIndex = filterIndex - 1;
+			if (filter != null)
+				boxes[0].SelectedIndex = boxes[0].Items.Cast<object>().ToList().FindIndex(i => i.ToString().StartsWith(filter));
 			boxes[1].Text = path;
-			All<Button>(f).First(b => b.Text == "Open" || b.Text == "Save" || b.Text == "&Open" || b.Text == "&Save").PerformClick();
+			Button button = All<Button>(f).First(b => b.Text.Replace("&", "") == "Open" || b.Text.Replace("&", "") == "Save");
+			f.BeginInvoke((Action)button.PerformClick);
 			return true;
 		}
 
