@@ -22,17 +22,19 @@ namespace ImageGear.ART
 	/// <summary>The annotations of one page; without an annotation engine it holds no marks.</summary>
 	public class ImGearARTPage
 	{
-		/// <summary>An empty annotation page, for a program to hand to what takes one (e.g. a thumbnail item's ArtPage).</summary>
-		public ImGearARTPage() { }
+		/// <summary>An empty annotation page set on the page: the one way a program gives a page annotations.</summary>
+		public ImGearARTPage(ImGearPage page)
+		{
+			page.ArtPage = this;
+		}
 	}
 
 	public static class ImGearART
 	{
-		/// <summary>The annotation page set on the page, or null when none is. No loader here reads annotations
-		/// (no annotation engine), so no page carries one.</summary>
+		/// <summary>The annotation page set on the page, or null when none is.</summary>
 		public static ImGearARTPage LoadPage(ImGearPage page)
 		{
-			return null;
+			return page.ArtPage as ImGearARTPage;
 		}
 
 		/// <summary>page with the marks of artPage drawn into it; groupList names the groups to include, or is null.

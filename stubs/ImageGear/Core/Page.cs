@@ -16,6 +16,8 @@ namespace ImageGear.Core
 
 		public ImGearDIB DIB { get; internal set; }
 		public ImGearMetadataHead Metadata { get; internal set; }
+		// The annotation page set on this page (ImageGear.ART), or null.
+		internal object ArtPage;
 	}
 
 	/// <summary>A raster page keeps its pixels in Bitmap; DIB describes that bitmap.</summary>
@@ -113,9 +115,18 @@ namespace ImageGear.Core
 	{
 		internal ImGearVectorPage() { }
 
+		/// <summary>No vector engine is in the stand-in, so a vector page holds no marks and renders blank at its size.</summary>
 		public virtual ImGearPage Rasterize()
 		{
-			throw new NotImplementedException();
+			return Blank(DIB.Width, DIB.Height);
+		}
+
+		internal static ImGearRasterPage Blank(int width, int height)
+		{
+			Bitmap bitmap = new Bitmap(Math.Max(1, width), Math.Max(1, height), PixelFormat.Format24bppRgb);
+			using (Graphics g = Graphics.FromImage(bitmap))
+				g.Clear(Color.White);
+			return new ImGearRasterPage(bitmap);
 		}
 	}
 

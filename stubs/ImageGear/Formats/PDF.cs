@@ -14,9 +14,10 @@ namespace ImageGear.Formats.PDF
 		internal ImGearPDFPage() { }
 
 		/// <summary>Renders the page into a raster page of that bit depth at resX x resY dots per inch.</summary>
+		/// <remarks>The page's size is in points (1/72 inch); with no PDF engine its content is blank.</remarks>
 		public ImGearPage Rasterize(int bitDepth, int resX, int resY)
 		{
-			throw new NotImplementedException();
+			return Blank(DIB.Width * resX / 72, DIB.Height * resY / 72);
 		}
 	}
 
