@@ -438,6 +438,43 @@ namespace ImageGear.Windows.Forms.Tests
 			finally { form.Close(); }
 		}
 
+		// Mono's drag loop ends only on real X input: xdotool presses on from, moves over to twice
+		// (Mono raises DragEnter on the first move, DragOver on the next) and releases; the Escape
+		// after it ends the loop should the release ever be missed.
+		static void XDrag(Control from, Control to)
+		{
+			Application.DoEvents(); // sends the new windows to the X server before xdotool acts
+			Point p = from.PointToScreen(new Point(10, 10)), q = to.PointToScreen(new Point(to.Width / 2, to.Height - 20));
+			using (System.Diagnostics.Process x = System.Diagnostics.Process.Start("xdotool", $"mousemove {p.X} {p.Y} mousedown 1 sleep 0.3 " +
+				$"mousemove {p.X + 8} {p.Y + 8} sleep 0.3 mousemove {q.X} {q.Y} sleep 0.3 mousemove {q.X + 4} {q.Y} sleep 0.5 mouseup 1 sleep 1 key Escape"))
+				Assert.True(Wait(() => x.HasExited));
+		}
+
+		[Fact]
+		public void DragOutGivesTheSelectedFiles()
+		{
+			string a = UI.Image(".png"), b = UI.Image(".bmp"), c = UI.Image(".jpg");
+			ImGearLoadingSelection sa = Select(a), sb = Select(b), sc = Select(c);
+			ImGearThumbnailCtl target = Host(out Form form);
+			ImGearThumbnailCtl source = new ImGearThumbnailCtl { Dock = DockStyle.Left, Width = 250 };
+			form.Controls.Add(source);
+			try
+			{
+				source.DragDropOptions = ImGearDragDropOptions.Drag;
+				target.DragDropOptions = ImGearDragDropOptions.Drop;
+				source.FileAppend(sa);
+				source.FileAppend(sb);
+				source.FileAppend(sc);
+				Click(source.Item(0));
+				Click(source.Item(2), ctrl: true);
+				XDrag(source.Item(0), target);
+				// dropped with Move: the target reads the files, the source lets those items go
+				Assert.Equal(new[] { a, c }, Titles(target));
+				Assert.Equal(new[] { b }, Titles(source));
+			}
+			finally { form.Close(); }
+		}
+
 		[Fact]
 		public void ItemFactsComeFromItsPage()
 		{
