@@ -43,7 +43,6 @@ namespace ImageGear.Windows.Forms.Tests
 				{
 					HttpListenerContext c;
 					try { c = listener.GetContext(); } catch { return; }
-					c.Response.KeepAlive = false;
 					MemoryStream body = new MemoryStream();
 					c.Request.InputStream.CopyTo(body);
 					if (c.Request.Headers["Authorization"] != expected)

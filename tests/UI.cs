@@ -4,11 +4,25 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ImageGear.Windows.Forms.Tests.RemoteFirst", "ImageGear.Windows.Forms.Tests")]
 
 namespace ImageGear.Windows.Forms.Tests
 {
+	/// <summary>
+	/// Runs the remote-file tests first: under Mono, after the other classes have run in the same process,
+	/// a local HttpListener sometimes never receives the library's request (the call times out).
+	/// </summary>
+	public class RemoteFirst : ITestCollectionOrderer
+	{
+		public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(c => c.DisplayName.Contains("RemoteFilesTests") ? 0 : 1);
+		}
+	}
+
 	/// <summary>Drives modal dialogs from a timer, as a user would.</summary>
 	internal static class UI
 	{
