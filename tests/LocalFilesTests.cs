@@ -261,6 +261,9 @@ namespace ImageGear.Windows.Forms.Tests
 				written.SelectActiveFrame(FrameDimension.Page, 2);
 				AssertSamePixels(png, written);
 			}
+			// The dialog enabled a 16-wide thumbnail: the appended page alone has a reduced-resolution SubIFD.
+			Assert.Equal(2, Load(tif, 2).Metadata.Common.ResolutionLayersCount);
+			Assert.Equal(1, Load(tif, 1).Metadata.Common.ResolutionLayersCount);
 
 			Assert.True(SavePageDialog(page, tif, "Portable Network Graphics", ImGearSavingModes.OVERWRITE));
 			byte[] bytes = File.ReadAllBytes(tif);
