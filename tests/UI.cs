@@ -105,10 +105,25 @@ namespace ImageGear.Windows.Forms.Tests
 			}
 		}
 
+		/// <summary>
+		/// The folder of test files, emptied when a run starts. It stays in place: Mono's file dialogs open in the
+		/// last folder used, and one that no longer exists makes them open on a virtual Desktop that takes no path.
+		/// </summary>
+		static readonly string TempFolder = CreateTempFolder();
+
+		static string CreateTempFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "igwf-tests");
+			DirectoryInfo info = Directory.CreateDirectory(folder);
+			foreach (FileInfo file in info.GetFiles()) file.Delete();
+			foreach (DirectoryInfo dir in info.GetDirectories()) dir.Delete(true);
+			return folder;
+		}
+
 		/// <summary>A temp file name with the given extension.</summary>
 		public static string TempFile(string extension)
 		{
-			return Path.Combine(Path.GetTempPath(), "igwf-" + Guid.NewGuid().ToString("N") + extension);
+			return Path.Combine(TempFolder, Guid.NewGuid().ToString("N") + extension);
 		}
 
 		/// <summary>A small image with a coloured quadrant pattern, saved in the given format.</summary>
