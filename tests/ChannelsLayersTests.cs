@@ -45,11 +45,6 @@ namespace ImageGear.Windows.Forms.Tests
 			return new ImGearRasterPage(bmp, extraChannels);
 		}
 
-		static void Later(Form f, string button)
-		{
-			f.BeginInvoke((Action)(() => UI.Click(f, button)));
-		}
-
 		[Fact]
 		public void ExtraChannelsListTogglesAndRecolours()
 		{
@@ -70,7 +65,7 @@ namespace ImageGear.Windows.Forms.Tests
 				checks = Enumerable.Range(0, list.Items.Count).Select(list.GetItemChecked).ToArray();
 				list.SetItemChecked(0, false);
 				list.SelectedIndex = 0;
-				Later(f, "buttonChooseColor");
+				f.ClickLater("buttonChooseColor");
 				return true;
 			}, f =>
 			{
@@ -85,7 +80,7 @@ namespace ImageGear.Windows.Forms.Tests
 				CheckedListBox list = f.Find<CheckedListBox>("checkedListBoxExtraChannels");
 				after = list.Items.Cast<string>().ToArray();
 				list.SelectedIndex = 1;
-				Later(f, "buttonChooseColor");
+				f.ClickLater("buttonChooseColor");
 				return true;
 			}, f =>
 			{
@@ -189,13 +184,13 @@ namespace ImageGear.Windows.Forms.Tests
 				Assert.False(page.Layers[2].Visible);
 				list.SelectedIndex = 2;
 				UI.Click(f, "buttonDelete");
-				Later(f, "buttonNew");
+				f.ClickLater("buttonNew");
 				return true;
 			}, f => UI.FileDialog(f, lime), f =>
 			{
 				if (f.Name != "ImGearLayersSwitching") return false;
 				f.Find<CheckedListBox>("checkedListBoxLayers").SelectedIndex = 0;
-				Later(f, "buttonProperties");
+				f.ClickLater("buttonProperties");
 				return true;
 			}, f =>
 			{
@@ -268,7 +263,7 @@ namespace ImageGear.Windows.Forms.Tests
 				shown = new[] { "txtName", "textLeft", "textTop", "lblOpacity" }.Select(n => f.Controls.Find(n, true)[0].Text)
 					.Concat(new[] { f.Find<TrackBar>("trackOpacity").Value.ToString() }).ToArray();
 				preview = f.Find<PictureBox>("previewBox").Image.Size;
-				Later(f, "buttonPageProps");
+				f.ClickLater("buttonPageProps");
 				return true;
 			}, f =>
 			{

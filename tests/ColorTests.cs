@@ -52,7 +52,7 @@ namespace ImageGear.Windows.Forms.Tests
 			{
 				if (f.Name != form) return false;
 				before?.Invoke(f);
-				f.BeginInvoke(new Action(() => UI.Click(f, button)));
+				f.ClickLater(button);
 				return true;
 			};
 		}
@@ -67,12 +67,6 @@ namespace ImageGear.Windows.Forms.Tests
 				f.Close();
 				return true;
 			};
-		}
-
-		static ImGearPage Load(string extension)
-		{
-			using (FileStream stream = File.OpenRead(UI.Image(extension)))
-				return ImageGear.Formats.ImGearFileFormats.LoadPage(stream, 0);
 		}
 
 		[Fact]
@@ -248,7 +242,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void ColorMismatchAsksForColorPagesUntilAChoiceIsStored()
 		{
-			ImGearPage color = Load(".png"), palette = Load(".gif");
+			ImGearPage color = UI.LoadPage(UI.Image(".png")), palette = UI.LoadPage(UI.Image(".gif"));
 			string junk = UI.TempFile(".icm");
 			File.WriteAllText(junk, "not a profile");
 			File.WriteAllText(Ini, "[ColorProfiles]\nCMYKColorProfilePath=" + junk + "\n");

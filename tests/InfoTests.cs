@@ -87,12 +87,6 @@ namespace ImageGear.Windows.Forms.Tests
 			return profile;
 		}
 
-		static ImGearPage LoadPage(string path, int index = 0)
-		{
-			using (FileStream s = File.OpenRead(path))
-				return ImGearFileFormats.LoadPage(s, index);
-		}
-
 		static string Text(Form f, string name)
 		{
 			return f.Find<Control>(name).Text;
@@ -174,7 +168,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void PageInfoShowsTheDibFacts()
 		{
-			ImGearPage page = LoadPage(Tiff(false, 3, null, new Size(10, 6)));
+			ImGearPage page = UI.LoadPage(Tiff(false, 3, null, new Size(10, 6)));
 			string[] shown = null;
 			bool preview = false;
 			UI.Run(() => ImGearWinForms.ShowPageInfo(null, page), f =>
@@ -190,7 +184,7 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.True(preview);
 
 			// A BMP's resolution comes from its header (System.Drawing reports none under Mono).
-			ImGearPage bmp = LoadPage(UI.Image(".bmp"));
+			ImGearPage bmp = UI.LoadPage(UI.Image(".bmp"));
 			UI.Run(() => ImGearWinForms.ShowPageInfo(null, bmp), f =>
 			{
 				shown = new[] { "resolutionUnits", "hResolution" }.Select(n => Text(f, n)).ToArray();
@@ -203,7 +197,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void MetadataBoxShowsAndEditsTheLeaves()
 		{
-			ImGearPage page = LoadPage(Tiff(false, 2, null, new Size(10, 6)));
+			ImGearPage page = UI.LoadPage(Tiff(false, 2, null, new Size(10, 6)));
 			ImGearMetadataTree root = (ImGearMetadataTree)page.Metadata.Child;
 			ImGearMetadataLeaf width = root.Children.Cast<ImGearMetadataNode>().OfType<ImGearMetadataLeaf>().First(l => l.Tag == 256);
 			string[] names = null, shown = null;
@@ -220,7 +214,7 @@ namespace ImageGear.Windows.Forms.Tests
 				UI.Click(f, "update");
 				f.Find<TextBox>("valueData").Text = "twelve";
 				// Update shows a modal message: pressed after this tick, so the next step can close it.
-				f.BeginInvoke((Action)(() => UI.Click(f, "update")));
+				f.ClickLater("update");
 				return true;
 			}, f =>
 			{
@@ -239,7 +233,7 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal((ushort)12, width.Data);
 			Assert.Equal(ImGearNativeDataTypes.USHORT, width.NativeType);
 
-			ImGearPage bmp = LoadPage(UI.Image(".bmp"));
+			ImGearPage bmp = UI.LoadPage(UI.Image(".bmp"));
 			string only = null;
 			UI.Run(() => ImGearWinForms.ManageMetadata(null, bmp.Metadata), f =>
 			{

@@ -37,19 +37,13 @@ namespace ImageGear.Windows.Forms.Tests
 			return new[] { "All Files (*.*)" }.Concat(names.OrderBy(n => n, StringComparer.CurrentCulture)).ToArray();
 		}
 
-		static ImGearPage Load(string path, int pageIndex = 0)
-		{
-			using (Stream s = File.OpenRead(path))
-				return ImGearFileFormats.LoadPage(s, pageIndex);
-		}
-
 		/// <summary>A TIFF of that many pages, page i being (20 + 10i) x (10 + 5i), appended one by one.</summary>
 		static string Tiff(int pages)
 		{
 			string path = UI.TempFile(".tif");
 			using (Stream s = File.Create(path))
 				for (int i = 0; i < pages; i++)
-					ImGearFileFormats.SavePage(Load(UI.Image(".png", 20 + i * 10, 10 + i * 5)), s, i, ImGearSavingModes.APPEND, ImGearSavingFormats.TIF);
+					ImGearFileFormats.SavePage(UI.LoadPage(UI.Image(".png", 20 + i * 10, 10 + i * 5)), s, i, ImGearSavingModes.APPEND, ImGearSavingFormats.TIF);
 			return path;
 		}
 
@@ -70,7 +64,7 @@ namespace ImageGear.Windows.Forms.Tests
 		static ImGearPage LoadPageDialog(string path, int pageNumber, ImGearFormats format, bool thumbnail)
 		{
 			return UI.Run(() => ImGearWinForms.LoadPage(null),
-				f => { if (f.Name != "IGLoadPageBox") return false; f.BeginInvoke((Action)(() => UI.Click(f, "browse"))); return true; },
+				f => { if (f.Name != "IGLoadPageBox") return false; f.ClickLater("browse"); return true; },
 				f => UI.FileDialog(f, path),
 				f =>
 				{
@@ -94,7 +88,7 @@ namespace ImageGear.Windows.Forms.Tests
 				{
 					if (f.Name != "IGSavePageBox") return false;
 					f.Find<ComboBox>("rasterConversionModeBox").SelectedItem = ImGearRasterConversionModes.Always;
-					f.BeginInvoke((Action)(() => UI.Click(f, "browse")));
+					f.ClickLater("browse");
 					return true;
 				},
 				f => UI.FileDialog(f, path, filter),
@@ -170,7 +164,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void SelectLocalFileToSaveOffersThePageFormatsAllFilesFirst()
 		{
-			ImGearPage page = Load(UI.Image(".png"));
+			ImGearPage page = UI.LoadPage(UI.Image(".png"));
 			string target = UI.TempFile(".jpg");
 			string[] items = null;
 			ImGearSavingSelection chosen = UI.Run(() => ImGearWinForms.SelectLocalFileToSave(null, "Save", page), f =>
@@ -247,7 +241,7 @@ namespace ImageGear.Windows.Forms.Tests
 		public void SavePageDialogWritesOverwritesAndAppends()
 		{
 			string png = UI.Image(".png");
-			ImGearPage page = Load(png);
+			ImGearPage page = UI.LoadPage(png);
 			string target = UI.TempFile(".png");
 			Assert.True(SavePageDialog(page, target, "Portable Network Graphics", ImGearSavingModes.OVERWRITE));
 			using (Bitmap written = new Bitmap(target))
@@ -262,8 +256,8 @@ namespace ImageGear.Windows.Forms.Tests
 				AssertSamePixels(png, written);
 			}
 			// The dialog enabled a 16-wide thumbnail: the appended page alone has a reduced-resolution SubIFD.
-			Assert.Equal(2, Load(tif, 2).Metadata.Common.ResolutionLayersCount);
-			Assert.Equal(1, Load(tif, 1).Metadata.Common.ResolutionLayersCount);
+			Assert.Equal(2, UI.LoadPage(tif, 2).Metadata.Common.ResolutionLayersCount);
+			Assert.Equal(1, UI.LoadPage(tif, 1).Metadata.Common.ResolutionLayersCount);
 
 			Assert.True(SavePageDialog(page, tif, "Portable Network Graphics", ImGearSavingModes.OVERWRITE));
 			byte[] bytes = File.ReadAllBytes(tif);

@@ -137,7 +137,7 @@ namespace ImageGear.Windows.Forms.Tests
 					if (f.Name != "IGLoadPageBox") return false;
 					f.Find<CheckBox>("enableOptions").Checked = true;
 					f.Find<CheckBox>("loadThumbnail").Checked = true;
-					f.BeginInvoke((Action)(() => UI.Click(f, "browse")));
+					f.ClickLater("browse");
 					return true;
 				},
 				f => UI.FileDialog(f, dng),

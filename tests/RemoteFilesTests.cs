@@ -61,12 +61,6 @@ namespace ImageGear.Windows.Forms.Tests
 			public void Dispose() { listener.Close(); }
 		}
 
-		/// <summary>Clicks a button that opens a dialog once this step has returned, so the next step can fill that dialog.</summary>
-		static void Open(Form f, string button)
-		{
-			f.BeginInvoke((Action)(() => UI.Click(f, button)));
-		}
-
 		/// <summary>Fills the remote file box: URL, then "Advanced ..." with the given user and password.</summary>
 		static Func<Form, bool>[] RemoteBox(string url, string user, string password, bool webStream = true)
 		{
@@ -76,7 +70,7 @@ namespace ImageGear.Windows.Forms.Tests
 				{
 					if (f.Name != "IGRemoteFileBox") return false;
 					f.Find<TextBox>("path").Text = url;
-					Open(f, "advanced");
+					f.ClickLater("advanced");
 					return true;
 				},
 				f =>
@@ -92,12 +86,6 @@ namespace ImageGear.Windows.Forms.Tests
 			};
 		}
 
-		static ImGearPage LocalPage(string path)
-		{
-			using (FileStream s = File.OpenRead(path))
-				return ImGearFileFormats.LoadPage(s, 0);
-		}
-
 		[Fact]
 		public void ChooseRemoteFileToLoadKeepsUrlAndConnectionSettings()
 		{
@@ -109,7 +97,7 @@ namespace ImageGear.Windows.Forms.Tests
 					okEmpty = f.Find<Button>("okay").Enabled;
 					formatsEnabled = f.Find<ComboBox>("formatsBox").Enabled;
 					f.Find<TextBox>("path").Text = "http://127.0.0.1:1/a.tif";
-					Open(f, "advanced");
+					f.ClickLater("advanced");
 					return true;
 				},
 				f =>
@@ -125,7 +113,7 @@ namespace ImageGear.Windows.Forms.Tests
 					UI.Click(f, "okay");
 					return true;
 				},
-				f => { if (f.Name != "IGRemoteFileBox") return false; Open(f, "advanced"); return true; },
+				f => { if (f.Name != "IGRemoteFileBox") return false; f.ClickLater("advanced"); return true; },
 				f =>
 				{
 					if (f.Name != "IGConnectionBox") return false;
@@ -158,7 +146,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void ChooseRemoteTargetToSaveGivesUrlAndChosenFormat()
 		{
-			ImGearPage page = LocalPage(UI.Image(".png"));
+			ImGearPage page = UI.LoadPage(UI.Image(".png"));
 			bool formatsEnabled = false;
 			ImGearSavingSelection chosen = UI.Run(() => ImGearWinForms.SelectFileToSave(null, "Remote", page, true),
 				f =>
@@ -197,7 +185,7 @@ namespace ImageGear.Windows.Forms.Tests
 						if (f.Name != "IGLoadPageBox") return false;
 						f.Find<RadioButton>("remoteType").Checked = true;
 						f.Find<NumericUpDown>("pageNumber").Text = pageNumber.ToString();
-						Open(f, "browse");
+						f.ClickLater("browse");
 						return true;
 					}
 				}.Concat(RemoteBox(url, "ann", password, webStream)).Concat(new Func<Form, bool>[]
@@ -258,7 +246,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void SavePageToUrlPutsTheEncodedPage()
 		{
-			ImGearPage page = LocalPage(UI.Image(".bmp", 26, 14));
+			ImGearPage page = UI.LoadPage(UI.Image(".bmp", 26, 14));
 			using (Server server = new Server(new byte[0]))
 			{
 				bool saved = UI.Run(() => ImGearWinForms.SavePage(null, page),
@@ -268,7 +256,7 @@ namespace ImageGear.Windows.Forms.Tests
 						{
 							if (f.Name != "IGSavePageBox") return false;
 							f.Find<RadioButton>("remoteType").Checked = true;
-							Open(f, "browse");
+							f.ClickLater("browse");
 							return true;
 						},
 						f =>

@@ -66,12 +66,6 @@ namespace ImageGear.Windows.Forms.Tests
 			return path;
 		}
 
-		static ImGearPage Page(int width, int height)
-		{
-			using (FileStream s = File.OpenRead(UI.Image(".png", width, height)))
-				return ImGearFileFormats.LoadPage(s, 0);
-		}
-
 		// Mouse and keyboard input as the control sees it: the protected On* raisers of WinForms,
 		// and the Ctrl state that Mono's X11 driver keeps for Control.ModifierKeys.
 		static void Raise(Control c, string name, EventArgs e)
@@ -195,7 +189,7 @@ namespace ImageGear.Windows.Forms.Tests
 		[Fact]
 		public void PageAndDocumentAppendAddInMemoryPages()
 		{
-			ImGearPage page = Page(40, 30);
+			ImGearPage page = UI.LoadPage(UI.Image(".png", 40, 30));
 			ImGearDocument document;
 			using (FileStream s = File.OpenRead(Tiff(2)))
 				document = ImGearFileFormats.LoadDocument(s);
@@ -222,8 +216,8 @@ namespace ImageGear.Windows.Forms.Tests
 			try
 			{
 				ctl.FileAppend(Select(path));
-				ctl.PageAppend(Page(40, 30), "b");
-				ctl.PageAppend(Page(40, 30), "c");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "b");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "c");
 				List<ImGearThumbnailItem> deleted = new List<ImGearThumbnailItem>();
 				ctl.ItemBeforeDelete += (s, e) => deleted.Add((ImGearThumbnailItem)e.Item);
 
@@ -258,8 +252,8 @@ namespace ImageGear.Windows.Forms.Tests
 			ImGearThumbnailCtl ctl = Host(out Form form);
 			try
 			{
-				ctl.PageAppend(Page(40, 30), "a");
-				ctl.PageAppend(Page(40, 30), "b");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "a");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "b");
 				ImGearThumbnailItem a = ctl.Item(0), b = ctl.Item(1);
 
 				ctl.ItemWidth = 120;
@@ -314,11 +308,11 @@ namespace ImageGear.Windows.Forms.Tests
 			try
 			{
 				foreach (string title in new[] { "bz", "cx", "ay" })
-					ctl.PageAppend(Page(20, 20), title);
+					ctl.PageAppend(UI.LoadPage(UI.Image(".png", 20, 20)), title);
 				ctl.Sort = ImGearSortOptions.TitleAscending;
 				Assert.Equal(new[] { "ay", "bz", "cx" }, Titles(ctl));
 				Assert.True(ctl.Item(0).Left < ctl.Item(1).Left);
-				ctl.PageAppend(Page(20, 20), "aw");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 20, 20)), "aw");
 				Assert.Equal(new[] { "aw", "ay", "bz", "cx" }, Titles(ctl));
 				ctl.Sort = ImGearSortOptions.TitleDescending;
 				Assert.Equal(new[] { "cx", "bz", "ay", "aw" }, Titles(ctl));
@@ -336,7 +330,7 @@ namespace ImageGear.Windows.Forms.Tests
 			try
 			{
 				for (int i = 0; i < 3; i++)
-					ctl.PageAppend(Page(40, 30), "t" + i);
+					ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "t" + i);
 				ImGearThumbnailItem a = ctl.Item(0), b = ctl.Item(1), c = ctl.Item(2);
 				List<object> clicked = new List<object>(), doubled = new List<object>();
 				ctl.ItemClicked += (s, e) => clicked.Add(e.Item);
@@ -384,7 +378,7 @@ namespace ImageGear.Windows.Forms.Tests
 			ImGearThumbnailCtl ctl = Host(out Form form);
 			try
 			{
-				ctl.PageAppend(Page(40, 30), "a");
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "a");
 				ImGearThumbnailItem a = ctl.Item(0);
 				ctl.ZoomFactor = 2;
 				Size size = Size.Empty;

@@ -79,6 +79,19 @@ namespace ImageGear.Windows.Forms.Tests
 			parent.Find<Button>(name).PerformClick();
 		}
 
+		/// <summary>Clicks a button once this step has returned, so that a dialog it opens can be filled by a next step.</summary>
+		public static void ClickLater(this Form f, string name)
+		{
+			f.BeginInvoke((Action)(() => Click(f, name)));
+		}
+
+		/// <summary>A page of an image file, loaded through the stand-in as a calling program loads one.</summary>
+		public static ImageGear.Core.ImGearPage LoadPage(string path, int pageIndex = 0)
+		{
+			using (Stream s = File.OpenRead(path))
+				return ImageGear.Formats.ImGearFileFormats.LoadPage(s, pageIndex);
+		}
+
 		/// <summary>
 		/// Fills Mono's file dialog (a CommonDialog form) with a path and, if given, the filter whose label
 		/// starts with filter, and presses its button after the step, so that a question it asks (replace the
