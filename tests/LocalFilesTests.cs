@@ -269,6 +269,27 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		[Fact]
+		public void PalettePageSavesAsBmpAndAppendsToTiff()
+		{
+			string gif = UI.Image(".gif");
+			ImGearPage page = UI.LoadPage(gif);
+			string bmp = UI.TempFile(".bmp");
+			using (Stream s = File.Create(bmp))
+				ImGearFileFormats.SavePage(page, s, 0, ImGearSavingModes.OVERWRITE, ImGearSavingFormats.BMP);
+			using (Bitmap written = new Bitmap(bmp))
+				AssertSamePixels(gif, written);
+
+			string tif = Tiff(2);
+			Assert.True(SavePageDialog(page, tif, "Tagged", ImGearSavingModes.APPEND));
+			using (Bitmap written = new Bitmap(tif))
+			{
+				Assert.Equal(3, written.GetFrameCount(FrameDimension.Page));
+				written.SelectActiveFrame(FrameDimension.Page, 2);
+				AssertSamePixels(gif, written);
+			}
+		}
+
+		[Fact]
 		public void ControlParamsDialogShowsUpdatesAndResetsFilterParameters()
 		{
 			IImGearFormat jpeg = ImGearFileFormats.Filters.First(x => x.ID == ImGearFormats.JPG);
