@@ -292,6 +292,24 @@ namespace ImageGear.Windows.Forms.Tests
 			finally { form.Close(); }
 		}
 
+		[Fact]
+		public void LayoutChangesRebuildTheItemPictures()
+		{
+			ImGearThumbnailCtl ctl = Host(out Form form);
+			try
+			{
+				ctl.PageAppend(UI.LoadPage(UI.Image(".png", 40, 30)), "a");
+				ImGearThumbnailItem a = ctl.Item(0);
+				// 100x100 less shadow 3, border 2 x 10 and interior 2 x 1 leaves 75x75, less the title 70
+				ctl.BorderWidth = 10;
+				ctl.TitleHeight = 70;
+				Assert.Equal(new Size(6, 5), a.Thumbnail.Size);
+				ctl.ShowTitles = false;
+				Assert.Equal(new Size(75, 56), a.Thumbnail.Size);
+			}
+			finally { form.Close(); }
+		}
+
 		class ByLastLetter : IComparer
 		{
 			public int Compare(object x, object y)
@@ -465,6 +483,28 @@ namespace ImageGear.Windows.Forms.Tests
 				// dropped with Move: the target reads the files, the source lets those items go
 				Assert.Equal(new[] { a, c }, Titles(target));
 				Assert.Equal(new[] { b }, Titles(source));
+			}
+			finally { form.Close(); }
+		}
+
+		[Fact]
+		public void DragDroppedOnItsOwnControlLeavesTheItems()
+		{
+			string a = UI.Image(".png"), b = UI.Image(".bmp"), c = UI.Image(".jpg");
+			ImGearLoadingSelection sa = Select(a), sb = Select(b), sc = Select(c);
+			ImGearThumbnailCtl ctl = Host(out Form form);
+			try
+			{
+				ctl.DragDropOptions = ImGearDragDropOptions.DragDrop;
+				ctl.FileAppend(sa);
+				ctl.FileAppend(sb);
+				ctl.FileAppend(sc);
+				DragDropEffects? over = null; // as the control's own handler left it
+				ctl.DragOver += (s, e) => over = e.Effect;
+				Click(ctl.Item(0));
+				XDrag(ctl.Item(0), ctl);
+				Assert.Equal(DragDropEffects.None, over);
+				Assert.Equal(new[] { a, b, c }, Titles(ctl));
 			}
 			finally { form.Close(); }
 		}

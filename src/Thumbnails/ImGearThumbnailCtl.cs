@@ -882,7 +882,11 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			private void UpdateAllItems(ItemUpdateOptions updateOptions)
 			{
 				foreach(ImGearThumbnailItem item in items)
-					item.UpdateVisuals(updateOptions);
+					// A layout change resizes the picture area, so the picture is rebuilt to fit it.
+					if (updateOptions == ItemUpdateOptions.LayoutOnly)
+						item.Reload();
+					else
+						item.UpdateVisuals(updateOptions);
 			}
 			/// <remarks>
 			/// Reload pages of all items.
@@ -1287,6 +1291,14 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					return;
 				}
 
+				// A drag from this control is refused here too: under Mono DragDrop comes only after
+				// DoDragDrop has returned, when IsDrop is already false.
+				if (dragDropItems.IsDrop)
+				{
+					e.Effect = DragDropEffects.None;
+					return;
+				}
+
 				// If neither an item list nor a file list is present, e.Effect is left unchanged,
 				// which refuses the drop.
 				if (!e.Data.GetDataPresent(typeof(ArrayList)) 
@@ -1513,8 +1525,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					{															
 						isDrag = false;
 						// isDrop stays true for the whole DoDragDrop call. A drop onto this same
-						// control sees it in ThumbnailCtl_DragDrop and refuses, so a control never
-						// receives its own items.
+						// control sees it in ThumbnailCtl_DragOver and ThumbnailCtl_DragDrop and
+						// refuses, so a control never receives its own items.
 						isDrop = true;
 						System.Windows.Forms.IDataObject o = 
 							FilesToClipboard(false, itemsToDrag);
