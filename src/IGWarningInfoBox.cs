@@ -158,6 +158,16 @@ namespace ImageGear.Windows.Forms
 		}	//ClearWarnings
 
         /// <summary>
+        /// Applies the layout again once the form has loaded: Mono scales the form to its font and raises
+        /// Resize before it scales the child controls, which leaves them stretched twice.
+        /// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			UpdateOnStretch();
+		}	//OnLoad
+
+        /// <summary>
         /// The method IGWarningInfoBox_Resize handles resizing of the form.
         /// </summary>
 		private void IGWarningInfoBox_Resize(object sender, System.EventArgs e)

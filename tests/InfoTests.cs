@@ -285,6 +285,24 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		[Fact]
+		public void WarningsBoxButtonsLieInsideIt()
+		{
+			ImGearWinForms.AddWarning(new ImGearWarning(ImGearErrorCodes.FileFormatInvalid, "odd header"));
+			ImGearWinForms.AddWarning(new ImGearWarning(ImGearErrorCodes.MetadataNotFound, "no Exif"));
+			Rectangle client = Rectangle.Empty, clear = Rectangle.Empty, close = Rectangle.Empty, list = Rectangle.Empty;
+			UI.Run(() => ImGearWinForms.ShowWarningInfo(null), f =>
+			{
+				client = f.ClientRectangle;
+				clear = f.Find<Button>("buttonClear").Bounds;
+				close = f.Find<Button>("buttonClose").Bounds;
+				list = f.Find<ListView>("listViewWarnings").Bounds;
+				f.Close();
+				return true;
+			});
+			Assert.True(client.Contains(clear) && client.Contains(close) && client.Contains(list), $"{client}: {clear} {close} {list}");
+		}
+
+		[Fact]
 		public void PreflightReportNamesTheProfileAndNestsTheRecords()
 		{
 			ImGearPDFPreflightReport report = new ImGearPDFPreflightReport("Document fails", new[] {

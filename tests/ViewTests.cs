@@ -208,6 +208,22 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		[Fact]
+		public void MagnifierPopUpPictureFillsThePopUp()
+		{
+			ImGearPageView view = new ImGearPageView { Size = new Size(200, 150) };
+			using (Form form = Host(view))
+			using (ImGearMagnifier magnifier = new ImGearMagnifier { PopupWidth = 120, PopupHeight = 90 })
+			{
+				view.Page = BlockPage(300, 200, new Point(50, 40));
+				magnifier.SourceView = view;
+				Mouse(view, "Down", MouseButtons.Left, 100, 80);
+				Form popup = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "MagnifierPopUp" && f.Visible);
+				Assert.Equal(new Size(120, 90), popup.Find<PictureBox>("pictureBox").Size);
+				Mouse(view, "Up", MouseButtons.Left, 100, 80);
+			}
+		}
+
+		[Fact]
 		public void MagnifierLinkedModeShowsTheAreaInTheDestination()
 		{
 			ImGearPageView view = new ImGearPageView { Size = new Size(200, 150) };
