@@ -118,6 +118,20 @@ namespace ImageGear.Windows.Forms.Tests
 			}
 		}
 
+		/// <summary>Appends the page to a two-page TIFF through the Save Page dialog and compares the third page with expected.</summary>
+		static string AppendToTiff(ImGearPage page, string expected)
+		{
+			string tif = Tiff(2);
+			Assert.True(SavePageDialog(page, tif, "Tagged", ImGearSavingModes.APPEND));
+			using (Bitmap written = new Bitmap(tif))
+			{
+				Assert.Equal(3, written.GetFrameCount(FrameDimension.Page));
+				written.SelectActiveFrame(FrameDimension.Page, 2);
+				AssertSamePixels(expected, written);
+			}
+			return tif;
+		}
+
 		[Fact]
 		public void SelectLocalFileToLoadListsAllFilesThenFiltersAndReturnsPathAndFormat()
 		{
@@ -247,14 +261,7 @@ namespace ImageGear.Windows.Forms.Tests
 			using (Bitmap written = new Bitmap(target))
 				AssertSamePixels(png, written);
 
-			string tif = Tiff(2);
-			Assert.True(SavePageDialog(page, tif, "Tagged", ImGearSavingModes.APPEND));
-			using (Bitmap written = new Bitmap(tif))
-			{
-				Assert.Equal(3, written.GetFrameCount(FrameDimension.Page));
-				written.SelectActiveFrame(FrameDimension.Page, 2);
-				AssertSamePixels(png, written);
-			}
+			string tif = AppendToTiff(page, png);
 			// The dialog enabled a 16-wide thumbnail: the appended page alone has a reduced-resolution SubIFD.
 			Assert.Equal(2, UI.LoadPage(tif, 2).Metadata.Common.ResolutionLayersCount);
 			Assert.Equal(1, UI.LoadPage(tif, 1).Metadata.Common.ResolutionLayersCount);
@@ -279,14 +286,7 @@ namespace ImageGear.Windows.Forms.Tests
 			using (Bitmap written = new Bitmap(bmp))
 				AssertSamePixels(gif, written);
 
-			string tif = Tiff(2);
-			Assert.True(SavePageDialog(page, tif, "Tagged", ImGearSavingModes.APPEND));
-			using (Bitmap written = new Bitmap(tif))
-			{
-				Assert.Equal(3, written.GetFrameCount(FrameDimension.Page));
-				written.SelectActiveFrame(FrameDimension.Page, 2);
-				AssertSamePixels(gif, written);
-			}
+			AppendToTiff(page, gif);
 		}
 
 		[Fact]
