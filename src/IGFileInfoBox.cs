@@ -7,7 +7,7 @@ using System.Text;
 
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Art;
+using ImageGear.ART;
 
 namespace ImageGear.Windows.Forms
 {

@@ -182,6 +182,15 @@ namespace ImageGear.Windows.Forms.Tests
 				ctl.DirectoryAppend(dir, "*.png;*.bmp");
 				string[] expected = { Path.Combine(dir, "c.bmp"), Path.Combine(dir, "a.png") };
 				Assert.True(Wait(() => Titles(ctl).SequenceEqual(expected)), string.Join(" ", Titles(ctl)));
+
+				// The sort after the scan runs on the control's thread, where the program's comparer is called.
+				ByLastLetter comparer = new ByLastLetter();
+				ctl.DeleteAllItems();
+				ctl.SortComparer = comparer;
+				ctl.Sort = ImGearSortOptions.UserSort;
+				ctl.DirectoryAppend(dir, "*.png;*.bmp");
+				Assert.True(Wait(() => comparer.Threads.Count > 0));
+				Assert.All(comparer.Threads, t => Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, t));
 			}
 			finally { form.Close(); }
 		}
@@ -312,8 +321,12 @@ namespace ImageGear.Windows.Forms.Tests
 
 		class ByLastLetter : IComparer
 		{
+			// The threads the comparer was called on.
+			public readonly List<int> Threads = new List<int>();
+
 			public int Compare(object x, object y)
 			{
+				Threads.Add(System.Threading.Thread.CurrentThread.ManagedThreadId);
 				string a = ((ImGearThumbnailItem)x).Title, b = ((ImGearThumbnailItem)y).Title;
 				return a[a.Length - 1].CompareTo(b[b.Length - 1]);
 			}
@@ -444,7 +457,7 @@ namespace ImageGear.Windows.Forms.Tests
 				DragEventArgs over = Drop(new[] { path }, 4);
 				Raise(target, "DragOver", over);
 				Assert.Equal(DragDropEffects.Move, over.Effect);
-				Raise(target, "DragDrop", Drop(new[] { text, path }));
+				Raise(target, "DragDrop", Drop(new[] { text, Path.GetDirectoryName(path), path }));
 				Assert.Equal(new[] { path }, Titles(target));
 			}
 			finally { form.Close(); }

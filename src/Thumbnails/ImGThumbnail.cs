@@ -2,7 +2,7 @@ using System;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Display;
-using ImageGear.Art;
+using ImageGear.ART;
 using System.Windows.Forms;
 using System.Security;
 

@@ -762,8 +762,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			public void DirectoryAppend(string directory,string filters)
 			{
                 // The directory scan runs on a thread-pool thread through delegate BeginInvoke.
-                // Items are marshalled to the UI thread in PrvAddItem, and exceptions end the scan
-                // silently.
+                // Items are marshalled to the UI thread in PrvAddItem, and so is the final sort;
+                // exceptions end the scan silently.
                 var asyncMethod = new AppendDirDelegate(PrvDirectoryAppend);
                 asyncMethod.BeginInvoke(directory, filters, null, null);		
             }
@@ -800,21 +800,34 @@ namespace ImageGear.Windows.Forms.Thumbnails
 								}
 							}
 						}
-						// Sorted once after the whole scan rather than per file. This is called
-						// from the worker thread.
-						SortItems(sort);
+						// Sorted once after the whole scan rather than per file. Sorting moves the
+						// item controls, so it is marshalled to the UI thread, as PrvAddItem is.
+						if (InvokeRequired)
+							Invoke(new MethodInvoker(delegate { SortItems(sort); }));
+						else
+							SortItems(sort);
 					}
 				}
 				catch {}
 			}
 
 			/// <summary>
-			/// Returns null for files whose format cannot be detected or is UNKNOWN. The file is
-			/// opened only to detect the format and is closed before returning.
+			/// Returns null for files that cannot be opened, such as a folder, and for files whose
+			/// format cannot be detected or is UNKNOWN. The file is opened only to detect the format
+			/// and is closed before returning.
 			/// </summary>
 			private ImGearLoadingSelection MakeSelection(string fileName)
 			{
-				using ( System.IO.FileStream fs = new ImGearLocalFile(fileName).OpenToRead() )
+				System.IO.FileStream opened;
+				try
+				{
+					opened = new ImGearLocalFile(fileName).OpenToRead();
+				}
+				catch
+				{
+					return null;
+				}
+				using ( System.IO.FileStream fs = opened )
 				{
 					IImGearFormat detectedFormat = null;
 

@@ -438,8 +438,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					pt = PointToScreen(pt);
 
 					// max magnify to size of insider area
-					ThumbnailMagnifier mag = new ThumbnailMagnifier(page, pt, (int)(this.picture.Width*pCtl.ZoomFactor), (int)(this.picture.Height*pCtl.ZoomFactor));
-					mag.ShowDialog();
+					using (ThumbnailMagnifier mag = new ThumbnailMagnifier(page, pt, (int)(this.picture.Width*pCtl.ZoomFactor), (int)(this.picture.Height*pCtl.ZoomFactor)))
+						mag.ShowDialog();
 				}
 			}
 		}
@@ -459,7 +459,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			Graphics gr = Graphics.FromImage(bmp);
 								
 			// background of ctl
-			e.Graphics.FillRectangle(new SolidBrush(parent.BackColor), rc);
+			using (SolidBrush brush = new SolidBrush(parent.BackColor)) e.Graphics.FillRectangle(brush, rc);
 		
 			// if not flat, add a shadow
 			if (!parent.Flat)
@@ -476,14 +476,14 @@ namespace ImageGear.Windows.Forms.Thumbnails
 			}
 
 			// interior
-			gr.FillRectangle(new SolidBrush(GetBackColor()), rc);
+			using (SolidBrush brush = new SolidBrush(GetBackColor())) gr.FillRectangle(brush, rc);
 									
 			// border
 			rc.X += parent.BorderWidth;
 			rc.Y += parent.BorderWidth;
 			rc.Width -= 2*parent.BorderWidth;
 			rc.Height -= 2*parent.BorderWidth;
-			gr.FillRectangle(new SolidBrush(GetBackColor()), rc);
+			using (SolidBrush brush = new SolidBrush(GetBackColor())) gr.FillRectangle(brush, rc);
 
 			rc.X += parent.Interior;
 			rc.Y += parent.Interior;
@@ -507,7 +507,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 				sf.Alignment = StringAlignment.Center;
 				sf.LineAlignment = StringAlignment.Center;
 
-				gr.DrawString(title, parent.TitleFont, new SolidBrush(GetForeColor()), rcTitle, sf);
+				using (SolidBrush brush = new SolidBrush(GetForeColor())) gr.DrawString(title, parent.TitleFont, brush, rcTitle, sf);
 			}
 
 			if (this.picture != null)

@@ -47,9 +47,3 @@ namespace ImageGear.ART
 		}
 	}
 }
-
-namespace ImageGear.Art
-{
-	// Keeps the namespace in the assembly, so "using ImageGear.Art;" compiles.
-	internal static class NamespaceMarker { }
-}
