@@ -206,6 +206,7 @@ namespace ImageGear.Windows.Forms
 			// proxyPort
 			// 
 			this.proxyPort.Location = new System.Drawing.Point(326, 28);
+			this.proxyPort.MaxLength = 5;
 			this.proxyPort.Name = "proxyPort";
 			this.proxyPort.Size = new System.Drawing.Size(68, 22);
 			this.proxyPort.TabIndex = 3;

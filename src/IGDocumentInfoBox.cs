@@ -359,8 +359,9 @@ namespace ImageGear.Windows.Forms
 					if( thumbHeight < 1 )
 						thumbHeight = 1;
 
-					// Create the thumbnail
+					// Create the thumbnail; the one it replaces is disposed.
 					pagePreviewBox.BackColor = Color.Gray;
+					Image lastImage = pagePreviewBox.Image;
 					pagePreviewBox.Image = IGThumbnail.Create(
 						page, 
 						thumbWidth, 
@@ -368,6 +369,7 @@ namespace ImageGear.Windows.Forms
 						pagePreviewBox.BackColor, 
 						(int)graph.DpiX, 
 						(int)graph.DpiY );
+					if (null != lastImage) lastImage.Dispose();
 		
 					// free resources.
 					graph.Dispose();
@@ -375,6 +377,7 @@ namespace ImageGear.Windows.Forms
 				}
 				catch
 				{
+					if (null != this.pagePreviewBox.Image) this.pagePreviewBox.Image.Dispose();
 					this.pagePreviewBox.Image = null;
 					this.pageResolution.Text = this.pageBitDepth.Text = this.pageChannelDepths.Text = this.pageColorSpace.Text = this.pageSize.Text = "Failed to retrieve";
 				}

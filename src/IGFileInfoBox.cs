@@ -619,6 +619,9 @@ namespace ImageGear.Windows.Forms
 		internal string GetColorProfileDescription(byte[] ProfileData)
 		{
 			uint offset = 0;
+			// The 128-byte header and the tag count have to be there before anything is read.
+			if (ProfileData.Length < 132)
+				return "Error reading profile.";
 			uint headerSize = IGConverter.ToUInt32(ProfileData, (int)offset, IGByteOrder.BigEndian);
 			offset += 4;
 			// The first four bytes hold the declared profile size, which must not exceed the data.
@@ -639,10 +642,12 @@ namespace ImageGear.Windows.Forms
 			if (deviceSignatureSupported == false)
 				return "Error reading profile.";
 
-			// Get to the tag table
+			// Get to the tag table, which has to lie inside the data.
 			offset = 128;
 			uint TagCount = IGConverter.ToUInt32(ProfileData, (int)offset, IGByteOrder.BigEndian);
 			offset += 4;
+			if (ProfileData.Length < offset + 12L * TagCount)
+				return "Error reading profile.";
 			uint desc = 0x64657363;
 			uint tag = 0;
 			uint tagOffset = 0;
@@ -680,6 +685,8 @@ namespace ImageGear.Windows.Forms
 					offset += 4; //Skip past next/reserved 32 bits
 					uint strLength = IGConverter.ToUInt32(ProfileData, (int)offset, IGByteOrder.BigEndian);
 					offset += 4;
+					if (offset + (long)strLength > ProfileData.Length)
+						return "Error reading profile.";
 					desc_value = Encoding.Default.GetString(ProfileData, (int)offset, (int)strLength);
 					break;
 				// The multi-localized form is reported as unsupported rather than parsed.

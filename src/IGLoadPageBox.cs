@@ -262,10 +262,11 @@ namespace ImageGear.Windows.Forms {
 
         /// <summary>
         /// Runs before the dialog closes with OK. Text is parsed rather than read from Value, and
-        /// an empty field counts as page 0. The cast requires a format to be selected.
+        /// an empty field counts as page 0; a number past the int range stops at int.MaxValue. The
+        /// cast requires a format to be selected.
         /// </summary>
         private void OnOkay(object sender, EventArgs args) {
-            numberOfPage = 0 < pageNumber.Text.Length ? int.Parse(pageNumber.Text) : 0;
+            numberOfPage = 0 < pageNumber.Text.Length ? (int)Math.Min(decimal.Parse(pageNumber.Text), int.MaxValue) : 0;
             options.Format = (ImGearFormats)formatsBox.SelectedItem;
             options.ThumbnailLoading = loadThumbnail.Checked;
         }

@@ -340,7 +340,9 @@ namespace ImageGear.Windows.Forms {
             {
                 ImGearMetadataLeaf leaf = (ImGearMetadataLeaf)metadataTree.SelectedNode.Tag;
 
-                string currentType = valueNativeTypes.SelectedItem.ToString();
+                // A leaf whose type is not listed has nothing selected; its own type name is used.
+                string currentType = null != valueNativeTypes.SelectedItem ? valueNativeTypes.SelectedItem.ToString()
+                    : leaf.NativeType.GetType().Name + '.' + leaf.NativeType.ToString();
 
                 // Splits at the first '.', e.g. "ImGearNativeDataTypes.LONG" gives the name
                 // "ImGearNativeDataTypes" and the value "LONG".

@@ -69,6 +69,7 @@ namespace ImageGear.Windows.Forms {
 				if(components != null) {
 					components.Dispose();
 				}
+				if(null != previewBox.Image) previewBox.Image.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -226,7 +227,7 @@ namespace ImageGear.Windows.Forms {
 			this.previewBox.Name		 = "previewBox";
 			this.previewBox.TabIndex	 = 2;
 			this.previewBox.Size		 = new System.Drawing.Size(336, 224);
-			this.previewBox.SizeMode	 = PictureBoxSizeMode.CenterImage;
+			this.previewBox.SizeMode	 = PictureBoxSizeMode.Zoom;
 			this.previewBox.TabStop		 = false;
 			this.previewBox.BackColor	 = System.Drawing.Color.White;
 
@@ -432,9 +433,9 @@ namespace ImageGear.Windows.Forms {
 				// stops those handlers from writing the white balance back and redrawing again.
 				trackWhiteBalanceChanges			 = false;
 				// The cast truncates the fraction, and the TrackBar accepts only values inside its
-				// Minimum and Maximum.
-				temperatureBar.Value			 = (int)currTransformation.WhiteBalance.Temperature;
-				tintBar.Value			 = (int)currTransformation.WhiteBalance.Tint;
+				// Minimum and Maximum, so a white balance past them puts the bar at its end.
+				temperatureBar.Value			 = Math.Max(temperatureBar.Minimum, Math.Min(temperatureBar.Maximum, (int)currTransformation.WhiteBalance.Temperature));
+				tintBar.Value			 = Math.Max(tintBar.Minimum, Math.Min(tintBar.Maximum, (int)currTransformation.WhiteBalance.Tint));
 				temperature.Text		 = temperatureBar.Value.ToString();
 				tint.Text				 = tintBar.Value.ToString();
 				trackWhiteBalanceChanges			 = true;

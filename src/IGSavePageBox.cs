@@ -516,8 +516,9 @@ namespace ImageGear.Windows.Forms
 		private void OnOkay(object sender, System.EventArgs args)
 		{
 			// Text is used rather than Value, so an edit the control has not yet committed is
-			// still picked up; an empty field keeps the previous page number.
-			if(0 < pageNumber.Text.Length) numberOfPage = int.Parse(pageNumber.Text);
+			// still picked up; an empty field keeps the previous page number, and a number past the
+			// int range stops at int.MaxValue.
+			if(0 < pageNumber.Text.Length) numberOfPage = (int)Math.Min(decimal.Parse(pageNumber.Text), int.MaxValue);
 			savingMode = (ImGearSavingModes)savingModesBox.SelectedItem;
 
 			saveOptions.Thumbnail.Enabled = thmEnableBox.Checked;
@@ -533,9 +534,11 @@ namespace ImageGear.Windows.Forms
 		private void FileTypeChanged(object sender, System.EventArgs e)
 		{
 			// Shows the path already picked for the newly chosen location type, so switching back
-			// and forth keeps each selection. This runs for both radio buttons on a single switch,
-			// and gives the same result each time.
+			// and forth keeps each selection, with the format chosen in the same box. This runs for
+			// both radio buttons on a single switch, and gives the same result each time.
 			filePath.Text = File.Path;
+			if(0 < filePath.Text.Length)
+				savingFormat = localType.Checked ? formatsListLocal[localFileBox.FormatIndex].ID : formatsListRemote[remoteFileBox.FormatIndex].ID;
 		}
 
 		private void groupBox1_Enter(object sender, System.EventArgs e)

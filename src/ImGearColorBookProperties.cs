@@ -186,6 +186,8 @@ namespace ImageGear.Windows.Forms
 		{
 			e.DrawBackground();
 			int			index	= e.Index			;
+			// An empty list is drawn with index -1, which names no colour.
+			if( index < 0 ) return;
 			// The swatch color and the caption both come from the book entry at the same index as
 			// the list item.
 			ImGearPixel	pixel	= m_ColorBook.Colors[index].GetColorValueCopy();
@@ -194,6 +196,7 @@ namespace ImageGear.Windows.Forms
 			Color		txtColor= GetRGBColor(pixel, cs);
 			SolidBrush	brush	= new System.Drawing.SolidBrush(txtColor);
 			e.Graphics.FillRectangle(brush, e.Bounds);
+			brush.Dispose();
 			Pen			pen		= System.Drawing.Pens.Black		;
 			e.Graphics.DrawRectangle(pen, e.Bounds);
 			

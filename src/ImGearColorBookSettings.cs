@@ -225,6 +225,7 @@ namespace ImageGear.Windows.Forms
 				// The view is redrawn after the books change. It may be null.
 				if (m_PageView != null) m_PageView.Update();
 			}
+			fileDlg.Dispose();
 		}
 
 		private void buttonColorBookProperties_Click(object sender, System.EventArgs e)

@@ -533,6 +533,8 @@ namespace ImageGear.Windows.Forms
         {
             e.DrawBackground();
             int selectedIndex = e.Index;
+            // An empty list is drawn with index -1, which names no colour.
+            if (selectedIndex < 0) return;
 
             ImGearPixel     pixel      = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[selectedIndex].GetColorValueCopy();
             ImGearColorSpace colorSpace = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[selectedIndex].ColorSpace;
@@ -541,6 +543,7 @@ namespace ImageGear.Windows.Forms
             Color bkRGBColor = GetRGBColor(pixel, colorSpace);
             SolidBrush backGroundBrush = new SolidBrush(bkRGBColor);
             e.Graphics.FillRectangle(backGroundBrush, e.Bounds);
+            backGroundBrush.Dispose();
             Pen myPen = System.Drawing.Pens.Black;
             e.Graphics.DrawRectangle(myPen, e.Bounds);
 
@@ -565,6 +568,7 @@ namespace ImageGear.Windows.Forms
             drawFont = (System.Drawing.Font)e.Font.Clone();
 
             e.Graphics.DrawString(itemText, drawFont, Txt_Brush, recItemText, StringFormat.GenericDefault);
+            drawFont.Dispose();
             e.DrawFocusRectangle();
         }
 
@@ -721,13 +725,13 @@ namespace ImageGear.Windows.Forms
                 // 16 bits per color component channel ( from 0 to 65535 )
                 ImGearPixel pixel = new ImGearPixel( dimension, 16 );
                 // convert 0-255 component values to 16 bits values
-                pixel[0] = ( Convert.ToInt32( textColorComponent1.Text ) * 65535 + 128 ) / 255;
-                pixel[1] = ( Convert.ToInt32( textColorComponent2.Text ) * 65535 + 128 ) / 255;
-                pixel[2] = ( Convert.ToInt32( textColorComponent3.Text ) * 65535 + 128 ) / 255;
+                pixel[0] = ( ParseComponent( textColorComponent1.Text ) * 65535 + 128 ) / 255;
+                pixel[1] = ( ParseComponent( textColorComponent2.Text ) * 65535 + 128 ) / 255;
+                pixel[2] = ( ParseComponent( textColorComponent3.Text ) * 65535 + 128 ) / 255;
                 // Only CMYK has a fourth component. For RGB and Lab the pixel holds three values
                 // and the fourth box is hidden.
                 if ( ImGearColorSpaceIDs.CMYK == colorSpaceID )
-                    pixel[3] = ( Convert.ToInt32( textColorComponent4.Text ) * 65535 + 128 ) / 255;
+                    pixel[3] = ( ParseComponent( textColorComponent4.Text ) * 65535 + 128 ) / 255;
 
                 if (m_ChannelsInfo[m_ChannelNumber] is ImGearMaskColorChannelInfo || m_ChannelsInfo[m_ChannelNumber] is ImGearMaskSpotChannelInfo)
                 {
@@ -813,9 +817,9 @@ namespace ImageGear.Windows.Forms
         private static int ParseComponent(string text)
         {
             int value;
-            // Empty or unparsable text, such as a cleared box, counts as 0 so the preview never
-            // throws while the user is typing.
-            return int.TryParse(text, out value) ? value : 0;
+            // Empty or unparsable text, such as a cleared box, counts as 0, and values are kept
+            // within 0..255, so neither the preview nor the save throws while the user is typing.
+            return int.TryParse(text, out value) ? Math.Max(0, Math.Min(255, value)) : 0;
         }
 
         private void listBoxColors_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -154,9 +154,9 @@ namespace ImageGear.Windows.Forms {
         if(chinfo != null) {
           // Unknown channel types get a message box instead of the color dialog.
           if(chinfo.Type != ImGearExtraChannelType.Unknown) {
-            ImGearExtraChannelColorChoice channelcolorChoice =
-              new ImGearExtraChannelColorChoice(m_PageView, m_PageView.Page.DIB.ExtraChannelInfo, checkedListBoxExtraChannels.SelectedIndex);
-            channelcolorChoice.ShowDialog();
+            using(ImGearExtraChannelColorChoice channelcolorChoice =
+              new ImGearExtraChannelColorChoice(m_PageView, m_PageView.Page.DIB.ExtraChannelInfo, checkedListBoxExtraChannels.SelectedIndex))
+              channelcolorChoice.ShowDialog();
             // After the dialog closes, the row text is reloaded from the channel info so the list
             // shows the channel's current name.
             checkedListBoxExtraChannels.Items[index] = m_PageView.Page.DIB.ExtraChannelInfo[index].Name;

@@ -45,6 +45,7 @@ namespace ImageGear.Windows.Forms {
                 if (components != null) {
                     components.Dispose();
                 }
+                popupForm.Dispose();
             }
             base.Dispose( disposing );
         }
@@ -209,7 +210,10 @@ namespace ImageGear.Windows.Forms {
             g.Dispose();
 
             if (popupBitmap != null) {
+                // The picture it replaces is disposed once the new one is shown.
+                Image lastImage = popupForm.pictureBox.Image;
                 popupForm.pictureBox.Image = popupBitmap;
+                if (lastImage != null) lastImage.Dispose();
                 popupForm.Update();
             }
         }
@@ -304,8 +308,10 @@ namespace ImageGear.Windows.Forms {
                 sourceView_MouseMove(sender, e);
                 if (!popupForm.Visible) {
                     popupForm.Visible = true;
-                    // Sizes the form once it is shown.
+                    // Sizes the form once it is shown; in linked mode that resets the
+                    // destination, which is drawn again at the press point.
                     UpdateSourceSize();
+                    if (!IsPopUp) RedrawDestination();
                 }
             }
         }
@@ -314,6 +320,7 @@ namespace ImageGear.Windows.Forms {
             if ((e.Button & MouseButtons.Left) == MouseButtons.Left) {
                 popupForm.Visible = false;
 
+                if (popupPageView != null) popupPageView.Dispose();
                 popupPageView = null;
                 if (oldSourceCursor != null)
                     sourceView.Cursor = oldSourceCursor;

@@ -395,7 +395,8 @@ namespace ImageGear.Windows.Forms
 						Size horz = horzScrollBar.Size;
 						int nHorzPadding = horz.Height;
 						int nVertPadding = vert.Width;
-						e.Graphics.FillRectangle(new SolidBrush(this.BackColor), horz.Width, vert.Height, horz.Height, vert.Width);
+						using (SolidBrush brush = new SolidBrush(this.BackColor))
+							e.Graphics.FillRectangle(brush, horz.Width, vert.Height, horz.Height, vert.Width);
 					}
 					// Overlays run after the page and corner are drawn, callback first, then
 					// event.
@@ -407,7 +408,8 @@ namespace ImageGear.Windows.Forms
 				else
 				{
 					SetStyle(ControlStyles.Opaque, false);
-					e.Graphics.FillRectangle(new SolidBrush(this.BackColor), 0, 0, this.Width, this.Height);
+					using (SolidBrush brush = new SolidBrush(this.BackColor))
+						e.Graphics.FillRectangle(brush, 0, 0, this.Width, this.Height);
 					base.OnPaint(e);
 
 				}

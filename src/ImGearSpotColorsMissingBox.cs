@@ -189,10 +189,11 @@ namespace ImageGear.Windows.Forms
                 MessageBox.Show(message, caption , MessageBoxButtons.OK);
 
                 ColorDialog colorDlg = new ColorDialog();
-                colorDlg.ShowDialog();
-                // A cancelled ColorDialog leaves its initial Color, black, which is then added
-                // like a chosen color.
+                // A cancelled ColorDialog adds no color for this spot color.
+                bool chosen = DialogResult.OK == colorDlg.ShowDialog();
                 Color col = colorDlg.Color;
+                colorDlg.Dispose();
+                if (!chosen) continue;
 
                 // Three 8-bit channels to match the book's RGB space. The 0–255 Color components
                 // fit without scaling.

@@ -551,19 +551,21 @@ namespace ImageGear.Windows.Forms
 					string delimeters = " ";
 					char[] delimetersArray = delimeters.ToCharArray();
 					string[] values = paramValue.Text.Split(delimetersArray, StringSplitOptions.RemoveEmptyEntries);
-					parameter.Value = new double[values.Length];
+					// The parameter gets the new array only once every value has parsed.
+					double[] parsedValues = new double[values.Length];
 					try
 					{
 						for (int i = 0; i < values.Length; ++i)
 						{
 							double valueFromString = Convert.ToDouble(values[i]);
-							((double[])parameter.Value)[i] = valueFromString;
+							parsedValues[i] = valueFromString;
 						}
 					}
 					catch (System.FormatException)
 					{
 						ImGearException.ThrowError(ImGearErrorCodes.TYPE_MISMATCH, "Invalid parameter value.");
 					}
+					parameter.Value = parsedValues;
 				}
 				else 
 				{
@@ -1076,6 +1078,8 @@ namespace ImageGear.Windows.Forms
 						}
 					}
 				}
+				// Once a segment was created, keyOld is the last one created, and the result.
+				if (creating) returnKey = keyOld;
 			}
 			catch(Exception e)
 			{

@@ -131,7 +131,7 @@ namespace ImageGear.Windows.Forms
 			// 
 			// buttonOK
 			// 
-			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonOK.Location = new System.Drawing.Point(238, 260);
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Size = new System.Drawing.Size(70, 23);
@@ -281,22 +281,29 @@ namespace ImageGear.Windows.Forms
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
 			// Location and opacity are written only for image layers, while the name is written
-			// for any layer. The dialog then closes with OK, because buttonOK carries that
-			// DialogResult.
+			// for any layer. The dialog then closes with OK, set here rather than carried by
+			// buttonOK, so that a refused location keeps it open.
 			if (m_imgLayer is ImGearImageLayer)
 			{
 				ImGearImageLayer imgLayer = (ImGearImageLayer)m_imgLayer;
 				// Get the location
 				ImGearPoint imgPoint = new ImGearPoint();
-				// An empty box means 0. Any other text must parse as an integer.
+				// An empty box means 0. Any other text must parse as an integer; if it does not, a
+				// message is shown, nothing is written and the dialog stays open.
+				bool validLocation = true;
 				if (textLeft.Text != "")
-					imgPoint.X = int.Parse(textLeft.Text);
+					validLocation = ParseNumber(textLeft.Text, int.MinValue, int.MaxValue, out imgPoint.X);
 				else
 					imgPoint.X = 0;
 				if (textTop.Text != "")
-					imgPoint.Y = int.Parse(textTop.Text);
+					validLocation &= ParseNumber(textTop.Text, int.MinValue, int.MaxValue, out imgPoint.Y);
 				else
 					imgPoint.Y = 0;
+				if (!validLocation)
+				{
+					MessageBox.Show("Incorrect layer location.");
+					return;
+				}
 					
 				imgLayer.Location = imgPoint;
 
@@ -305,6 +312,7 @@ namespace ImageGear.Windows.Forms
 			}
 			// Set the name
 			m_imgLayer.Name = txtName.Text;
+			DialogResult = DialogResult.OK;
 		}
 
 		private void trackOpacity_Scroll(object sender, System.EventArgs e)
@@ -320,7 +328,9 @@ namespace ImageGear.Windows.Forms
 
         static private bool ParseNumber(string text, int minValue, int maxValue, out int value)
         {
-            value = int.Parse(text, System.Globalization.NumberStyles.Integer);
+            // Text that is not an integer within the int range gives false.
+            if (!int.TryParse(text, System.Globalization.NumberStyles.Integer, null, out value))
+                return false;
             value = Math.Max(minValue, Math.Min(maxValue, value));
             return true;
         }

@@ -62,8 +62,12 @@ namespace ImageGear.Windows.Forms
 
 			// The region must be rebuilt whenever the size or mode changes, since it is fixed to
 			// the size at the moment of the call.
+			// The path is no longer needed, and the region replaced is disposed.
 			Region region = new Region(path);
+			path.Dispose();
+			Region oldRegion = this.Region;
 			this.Region = region;
+			if(oldRegion != null) oldRegion.Dispose();
 		}
 
 		protected override void Dispose( bool disposing )

@@ -132,6 +132,10 @@ namespace ImageGear.Windows.Forms.Tests
 				f.Find<TextBox>("textColorComponent2").Text = "0";
 				f.Find<TextBox>("textColorComponent3").Text = "255";
 				rgb = preview.BackColor;
+				// A cleared box counts as 0 and a value past 255 as 255, in the preview and on save.
+				f.Find<TextBox>("textColorComponent1").Text = "";
+				f.Find<TextBox>("textColorComponent3").Text = "300";
+				Assert.Equal(rgb, preview.BackColor);
 				UI.Click(f, "buttonSave");
 				typed = infos[0];
 				f.Find<RadioButton>("radioButtonColorbook").Checked = true;
@@ -276,6 +280,29 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal(new Size(136, 68), preview);
 			Assert.Equal("200", infoWidth);
 			Assert.Equal("Opacity 25%", percent);
+			Assert.Equal(("Top", 3, 4, 128), (layer.Name, layer.Location.X, layer.Location.Y, layer.Opacity));
+
+			// A location that is not an integer is refused with a message, and the dialog stays open.
+			bool refused = false;
+			UI.Run(() => new LayerPropertiesBox(page, layer).ShowDialog(), f =>
+			{
+				if (f.Name != "LayerPropertiesBox") return false;
+				f.Find<TextBox>("textTop").Text = "99999999999";
+				f.ClickLater("buttonOK");
+				return true;
+			}, f =>
+			{
+				if (!f.GetType().Name.Contains("MessageBox")) return false;
+				f.Close();
+				return true;
+			}, f =>
+			{
+				if (f.Name != "LayerPropertiesBox") return false;
+				refused = true;
+				UI.Click(f, "button2");
+				return true;
+			});
+			Assert.True(refused);
 			Assert.Equal(("Top", 3, 4, 128), (layer.Name, layer.Location.X, layer.Location.Y, layer.Opacity));
 
 			DialogResult result = UI.Run(() => new LayerPropertiesBox(page, layer).ShowDialog(), edit, f => { UI.Click(f, "buttonOK"); return true; });

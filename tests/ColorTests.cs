@@ -161,6 +161,18 @@ namespace ImageGear.Windows.Forms.Tests
 				f => { if (f.Name != "ImGearColorBookSettings") return false; books = true; UI.Click(f, "buttonDone"); return true; });
 			Assert.True(books);
 
+			// A cancelled colour choice defines no colour.
+			UI.Run(() => ImGearColorBookSettings.CheckForSpotColors(page),
+				Press("ImGearSpotColorsMissingBox", "defineColorsBtn"),
+				Message(new string[1]),
+				f =>
+				{
+					if (f.Text != "Color") return false;
+					UI.All<Button>(f).First(b => b.Text == "Cancel").PerformClick();
+					return true;
+				});
+			Assert.Null(ImGearColorBooks.Get(ImGearSpotColorVendorID.IG_SPOT_COLOR_VENDOR_CUSTOM).Get(17));
+
 			string[] asked = new string[1];
 			Color chosen = Color.Empty;
 			UI.Run(() => ImGearColorBookSettings.CheckForSpotColors(page),

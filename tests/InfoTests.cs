@@ -200,6 +200,9 @@ namespace ImageGear.Windows.Forms.Tests
 			ImGearPage page = UI.LoadPage(Tiff(false, 2, null, new Size(10, 6)));
 			ImGearMetadataTree root = (ImGearMetadataTree)page.Metadata.Child;
 			ImGearMetadataLeaf width = root.Children.Cast<ImGearMetadataNode>().OfType<ImGearMetadataLeaf>().First(l => l.Tag == 256);
+			// A leaf whose type the type list does not hold is edited with its own type.
+			ImGearMetadataLeaf length = root.Children.Cast<ImGearMetadataNode>().OfType<ImGearMetadataLeaf>().First(l => l.Tag == 257);
+			length.NativeType = (ImGearNativeDataTypes)99;
 			string[] names = null, shown = null;
 			Form box = null;
 			UI.Run(() => ImGearWinForms.ManageMetadata(null, page.Metadata), f =>
@@ -207,6 +210,9 @@ namespace ImageGear.Windows.Forms.Tests
 				box = f;
 				TreeView tree = f.Find<TreeView>("metadataTree");
 				names = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+				tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "ImageLength");
+				f.Find<TextBox>("valueData").Text = "7";
+				UI.Click(f, "update");
 				tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == "ImageWidth");
 				shown = new[] { "tagName", "formatName", "identifier", "valueNativeTypes", "valueItemsCount", "valueData", "ignoredOnSave" }
 					.Select(n => Text(f, n)).ToArray();
@@ -232,6 +238,8 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal(new[] { "ImageWidth", root.FormatName, "256 (0x00000100)", "ImGearNativeDataTypes.USHORT", "1", "10", "Yes" }, shown);
 			Assert.Equal((ushort)12, width.Data);
 			Assert.Equal(ImGearNativeDataTypes.USHORT, width.NativeType);
+			Assert.Equal<object>("7", length.Data);
+			Assert.Equal<object>((ImGearNativeDataTypes)99, length.NativeType);
 
 			ImGearPage bmp = UI.LoadPage(UI.Image(".bmp"));
 			string only = null;

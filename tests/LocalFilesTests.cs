@@ -61,7 +61,7 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		/// <summary>Drives the Load Page dialog: Browse to path, then page number and loading options.</summary>
-		static ImGearPage LoadPageDialog(string path, int pageNumber, ImGearFormats format, bool thumbnail)
+		static ImGearPage LoadPageDialog(string path, decimal pageNumber, ImGearFormats format, bool thumbnail)
 		{
 			return UI.Run(() => ImGearWinForms.LoadPage(null),
 				f => { if (f.Name != "IGLoadPageBox") return false; f.ClickLater("browse"); return true; },
@@ -79,7 +79,7 @@ namespace ImageGear.Windows.Forms.Tests
 		}
 
 		/// <summary>Drives the Save Page dialog: conversion mode, Browse to path with the filter, page number, mode, thumbnail.</summary>
-		static bool SavePageDialog(ImGearPage page, string path, string filter, ImGearSavingModes mode)
+		static bool SavePageDialog(ImGearPage page, string path, string filter, ImGearSavingModes mode, decimal pageNumber = 1)
 		{
 			bool exists = File.Exists(path);
 			Func<Form, bool>[] steps =
@@ -96,7 +96,7 @@ namespace ImageGear.Windows.Forms.Tests
 				f =>
 				{
 					if (f.Name != "IGSavePageBox" || f.Find<TextBox>("filePath").Text != path) return false;
-					f.Find<NumericUpDown>("pageNumber").Value = 1;
+					f.Find<NumericUpDown>("pageNumber").Value = pageNumber;
 					f.Find<ComboBox>("savingModesBox").SelectedItem = mode;
 					f.Find<CheckBox>("thmEnableBox").Checked = true;
 					f.Find<NumericUpDown>("thmWidthBox").Value = 16;
@@ -245,6 +245,9 @@ namespace ImageGear.Windows.Forms.Tests
 
 			ImGearException past = Assert.ThrowsAny<ImGearException>(() => LoadPageDialog(tif, 3, ImGearFormats.UNKNOWN, false));
 			Assert.Equal(ImGearErrorCodes.PageNotFound, past.ErrorCode);
+			// A page number past the int range is no page of the file either.
+			past = Assert.ThrowsAny<ImGearException>(() => LoadPageDialog(tif, 3000000000m, ImGearFormats.UNKNOWN, false));
+			Assert.Equal(ImGearErrorCodes.PageNotFound, past.ErrorCode);
 			ImGearException forced = Assert.ThrowsAny<ImGearException>(() => LoadPageDialog(tif, 0, ImGearFormats.PNG, false));
 			Assert.Equal(ImGearErrorCodes.FileFormatInvalid, forced.ErrorCode);
 
@@ -257,7 +260,7 @@ namespace ImageGear.Windows.Forms.Tests
 			string png = UI.Image(".png");
 			ImGearPage page = UI.LoadPage(png);
 			string target = UI.TempFile(".png");
-			Assert.True(SavePageDialog(page, target, "Portable Network Graphics", ImGearSavingModes.OVERWRITE));
+			Assert.True(SavePageDialog(page, target, "Portable Network Graphics", ImGearSavingModes.OVERWRITE, 3000000000m));
 			using (Bitmap written = new Bitmap(target))
 				AssertSamePixels(png, written);
 
@@ -297,7 +300,7 @@ namespace ImageGear.Windows.Forms.Tests
 			ImGearControlParameter gamma = ImGearFileFormats.Filters.First(x => x.ID == ImGearFormats.PNG).Parameters.Cast<ImGearControlParameter>().First();
 			string[] filters = null, parameters = null;
 			string selected = null, type = null, defaultText = null, valueText = null;
-			object updated = null, reset = null;
+			object updated = null, reset = null, kept = null;
 			Exception mismatch = null;
 			try
 			{
@@ -320,6 +323,7 @@ namespace ImageGear.Windows.Forms.Tests
 					tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().First(n => n.Text == ImGearFileFormats.Filters.First(x => x.ID == ImGearFormats.PNG).FullName).Nodes[0];
 					f.Find<TextBox>("paramValue").Text = "1 x 1";
 					mismatch = Record.Exception(() => UI.Click(f, "update"));
+					kept = gamma.Value;
 					f.Close();
 					return true;
 				});
@@ -334,6 +338,7 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.Equal(90, updated);
 			Assert.Equal(quality.GetDefaultValue(), reset);
 			Assert.Equal(ImGearErrorCodes.TYPE_MISMATCH, Assert.IsAssignableFrom<ImGearException>(mismatch).ErrorCode);
+			Assert.Equal(gamma.GetDefaultValue(), kept);
 		}
 	}
 }

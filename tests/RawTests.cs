@@ -16,8 +16,8 @@ namespace ImageGear.Windows.Forms.Tests
 	{
 		const int W = 8, H = 6;
 
-		/// <summary>A small DNG: an uncompressed 8-bit RGB TIFF with DNGVersion, WhiteLevel 200 and, if asked, the colour tags.</summary>
-		static string Dng(bool colourTags)
+		/// <summary>A small DNG: an uncompressed 8-bit RGB TIFF with DNGVersion, WhiteLevel 200 and, if asked, the colour tags (as-shot white x, y in ten-thousandths).</summary>
+		static string Dng(bool colourTags, int whiteX = 3457, int whiteY = 3585)
 		{
 			var tags = new SortedDictionary<int, Tuple<int, int, byte[]>>();
 			void Add(int tag, int type, params int[] values)
@@ -44,7 +44,7 @@ namespace ImageGear.Windows.Forms.Tests
 				// XYZ to camera under light A and under D65, as tenths of thousandths.
 				Add(50723, 10, 28000, 10000, -12000, 10000, -4000, 10000, -9000, 10000, 18000, 10000, 500, 10000, 1000, 10000, -3000, 10000, 14000, 10000);
 				Add(50724, 10, 32405, 10000, -15371, 10000, -4985, 10000, -9693, 10000, 18760, 10000, 416, 10000, 556, 10000, -2040, 10000, 10572, 10000);
-				Add(50729, 5, 3457, 10000, 3585, 10000);
+				Add(50729, 5, whiteX, 10000, whiteY, 10000);
 				Add(50730, 10, 1, 2);
 				Add(50778, 3, 17); Add(50779, 3, 21);
 			}
@@ -181,6 +181,16 @@ namespace ImageGear.Windows.Forms.Tests
 			Assert.NotEqual(Pixels(Load(dng, Mode("modeRegular"))).GetPixel(3, 2), Pixels(page).GetPixel(3, 3));
 
 			Assert.Null(Load(dng, Mode("modeAdjust"), f => { if (f.Name != "IGRawImageAdjustBox") return false; UI.Click(f, "cancel"); return true; }));
+			// An as-shot white past the temperature bar's range opens the box with the bar at its end.
+			int bar = 0;
+			Load(Dng(true, 2500, 2500), Mode("modeAdjust"), f =>
+			{
+				if (f.Name != "IGRawImageAdjustBox") return false;
+				bar = f.Find<TrackBar>("temperatureBar").Value;
+				UI.Click(f, "cancel");
+				return true;
+			});
+			Assert.Equal(10000, bar);
 			ImGearException missing = Assert.Throws<ImGearException>(() => Load(Dng(false), Mode("modeAdjust")));
 			Assert.Equal(ImGearErrorCodes.MetadataNotFound, missing.ErrorCode);
 		}

@@ -267,7 +267,22 @@ namespace ImageGear.Windows.Forms.Tests
 						}
 					}.Concat(RemoteBox(server.Url, "ann", "pw")).Concat(new Func<Form, bool>[]
 					{
-						f => { if (f.Name != "IGSavePageBox") return false; UI.Click(f, "okay"); return true; }
+						// A local file chosen in between, in another format, is left behind by switching back.
+						f =>
+						{
+							if (f.Name != "IGSavePageBox") return false;
+							f.Find<RadioButton>("localType").Checked = true;
+							f.ClickLater("browse");
+							return true;
+						},
+						f => UI.FileDialog(f, UI.TempFile(".bmp"), "Windows Bitmap"),
+						f =>
+						{
+							if (f.Name != "IGSavePageBox" || !f.Find<TextBox>("filePath").Text.EndsWith(".bmp")) return false;
+							f.Find<RadioButton>("remoteType").Checked = true;
+							UI.Click(f, "okay");
+							return true;
+						}
 					}).ToArray());
 				Assert.True(saved);
 				using (Bitmap arrived = new Bitmap(new MemoryStream(server.Put)))

@@ -193,7 +193,11 @@ namespace ImageGear.Windows.Forms.Tests
 				Assert.False(popup.Region.IsVisible(2, 2));
 				Assert.True(popup.Region.IsVisible(45, 30));
 
+				// Each move shows a new picture; the one it replaces is disposed.
+				Image first = picture.Image;
 				Mouse(view, "Move", MouseButtons.Left, 120, 90);
+				Assert.NotSame(first, picture.Image);
+				Assert.Throws<ArgumentException>(() => first.Width);
 				Point mouse = view.PointToScreen(new Point(120, 90));
 				Assert.InRange(popup.Left + 45 - mouse.X, -1, 1);
 				Assert.InRange(popup.Top + 30 - mouse.Y, -1, 1);
@@ -238,9 +242,8 @@ namespace ImageGear.Windows.Forms.Tests
 				magnifier.IsPopUp = false;
 				magnifier.Zoom = 2;
 
-				// Showing the frame on the press resets the destination; the first move fills it.
+				// The press alone fills the destination.
 				Mouse(view, "Down", MouseButtons.Left, 100, 80);
-				Mouse(view, "Move", MouseButtons.Left, 100, 80);
 				Assert.Same(view.Page, destination.Page);
 				Assert.Equal(2, destination.Display.GetZoomInfo(destination).Horizontal.Value);
 				Rectangle dot = BlackArea(Snap(destination));
