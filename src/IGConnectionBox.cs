@@ -320,7 +320,7 @@ namespace ImageGear.Windows.Forms
 
 		private void FilterProxyPort(Object sender, EventArgs args)
 		{
-			proxyPort.Text = IGControlHelper.FilterDigis(proxyPort.Text);
+			proxyPort.Text = IGControlHelper.FilterDigits(proxyPort.Text);
 		}
 	}
 }

@@ -548,17 +548,14 @@ namespace ImageGear.Windows.Forms
 				// spaces, and empty entries are ignored.
 				if (systemType.ToString() == "System.Double[]")
 				{
-					string delimeters = " ";
-					char[] delimetersArray = delimeters.ToCharArray();
-					string[] values = paramValue.Text.Split(delimetersArray, StringSplitOptions.RemoveEmptyEntries);
+					string[] values = paramValue.Text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 					// The parameter gets the new array only once every value has parsed.
 					double[] parsedValues = new double[values.Length];
 					try
 					{
 						for (int i = 0; i < values.Length; ++i)
 						{
-							double valueFromString = Convert.ToDouble(values[i]);
-							parsedValues[i] = valueFromString;
+							parsedValues[i] = Convert.ToDouble(values[i]);
 						}
 					}
 					catch (System.FormatException)
@@ -770,12 +767,12 @@ namespace ImageGear.Windows.Forms
 			#region Require
 			#endregion
 			
-			int starRectWidth = page.DIB.Width;
-			int starRectHeight = page.DIB.Height;
+			int srcRectWidth = page.DIB.Width;
+			int srcRectHeight = page.DIB.Height;
 			// Ratios of source size to thumbnail size. A 1000x800 page into 100x100 gives 10 and
 			// 8.
-			double wdivW = (double)starRectWidth / (double)width;
-			double hdivH = (double)starRectHeight / (double)height;
+			double wdivW = (double)srcRectWidth / (double)width;
+			double hdivH = (double)srcRectHeight / (double)height;
 
 			if (page is ImGearVectorPage)
 			{
@@ -791,18 +788,18 @@ namespace ImageGear.Windows.Forms
 				}
 				else page = ((ImGearVectorPage)page).Rasterize();
 				// The rasterized page has new dimensions, so the ratios are recomputed from them.
-				starRectWidth = page.DIB.Width;
-				starRectHeight = page.DIB.Height;
-				wdivW = (double)starRectWidth / (double)width;
-				hdivH = (double)starRectHeight / (double)height;
+				srcRectWidth = page.DIB.Width;
+				srcRectHeight = page.DIB.Height;
+				wdivW = (double)srcRectWidth / (double)width;
+				hdivH = (double)srcRectHeight / (double)height;
 			}
 			// Pages that are neither raster nor convertible to raster produce no thumbnail.
 			if (page is ImGearRasterPage == false) return null;
 
-			ImGearRectangle srcRect = new ImGearRectangle(starRectWidth, starRectHeight);
+			ImGearRectangle srcRect = new ImGearRectangle(srcRectWidth, srcRectHeight);
 			// Dividing by the ratio returns roughly the requested width and height. Truncation to
 			// int can make either one a pixel smaller.
-			ImGearRectangle destRect = new ImGearRectangle((int)(starRectWidth / wdivW), (int)(starRectHeight / hdivH));
+			ImGearRectangle destRect = new ImGearRectangle((int)(srcRectWidth / wdivW), (int)(srcRectHeight / hdivH));
 			ImGearRGBQuad color = new ImGearRGBQuad(backColor.R, backColor.G, backColor.B);
 
 			return ImGearRasterProcessing.Export((ImGearRasterPage)page, srcRect, destRect, destRect, interpolation, color, ppmX, ppmY);
@@ -817,7 +814,7 @@ namespace ImageGear.Windows.Forms
 	/// <exclude/>
 	internal sealed class IGControlHelper
 	{
-		public static string FilterDigis(string sourceText)
+		public static string FilterDigits(string sourceText)
 		{
 			#region Require
 			#endregion
@@ -930,15 +927,15 @@ namespace ImageGear.Windows.Forms
 
 			// For bytes 01 02 03 04, little-endian gives 0x04030201 and big-endian gives
 			// 0x01020304.
-			return ((int)byteOrder == (int)IGByteOrder.LittleEndian) ? 
-				(((int)buffer[offset + 3]) << 24) |
-				(((int)buffer[offset + 2]) << 16) |
-				(((int)buffer[offset + 1]) <<  8) |
-				((int)buffer[offset]) :
-				(((int)buffer[offset]) << 24)     |
-				(((int)buffer[offset + 1]) << 16) |
-				(((int)buffer[offset + 2]) <<  8) |
-				((int)buffer[offset + 3]);
+			return (byteOrder == IGByteOrder.LittleEndian) ? 
+				(buffer[offset + 3] << 24) |
+				(buffer[offset + 2] << 16) |
+				(buffer[offset + 1] <<  8) |
+				buffer[offset] :
+				(buffer[offset] << 24)     |
+				(buffer[offset + 1] << 16) |
+				(buffer[offset + 2] <<  8) |
+				buffer[offset + 3];
 		}
 
 		static public uint ToUInt32(byte[] buffer, int offset, IGByteOrder byteOrder)
@@ -1001,8 +998,8 @@ namespace ImageGear.Windows.Forms
 					{
 						// Only the final segment honours forWrite; intermediate keys are opened
 						// read-only.
-						bool forWrite2 = (i == pathNames.Length - 1) ? forWrite : false;
-						keyNew = keyOld.OpenSubKey(pathNames[i], forWrite2);
+						bool openForWrite = (i == pathNames.Length - 1) ? forWrite : false;
+						keyNew = keyOld.OpenSubKey(pathNames[i], openForWrite);
 						if (null == keyNew)
 						{
 							// At the first segment the parent is rootKey itself, so the missing
