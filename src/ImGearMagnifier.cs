@@ -109,8 +109,8 @@ namespace ImageGear.Windows.Forms {
             set {
                 float newValue = value;
                 // Clamped to 1..500, so 0.5 becomes 1 and 800 becomes 500.
-                if (value < 1) newValue = 1;
-                if (value > 500) newValue = 500;
+                if (value < (int)ImGearWinForms.Constants.IG_ZOOM_MIN) newValue = (int)ImGearWinForms.Constants.IG_ZOOM_MIN;
+                if (value > (int)ImGearWinForms.Constants.IG_ZOOM_MAX) newValue = (int)ImGearWinForms.Constants.IG_ZOOM_MAX;
                 zoom = newValue;
                 // The source area covered depends on Zoom, so the form is resized before the
                 // destination is redrawn.
@@ -335,33 +335,33 @@ namespace ImageGear.Windows.Forms {
         /// </summary>
         private void UpdateSourceSize() {
             Rectangle popupFormRect = popupForm.Bounds;
-            Size sourceSite;
-            sourceSite = new Size();
+            Size sourceSize;
+            sourceSize = new Size();
             Point popupCenter = new Point((popupFormRect.Left + popupFormRect.Right)/2, (popupFormRect.Top + popupFormRect.Bottom)/2);
             if (popupForm.IsPopUp) {
-                sourceSite.Width = popupWidth;
-                sourceSite.Height = popupHeight;
+                sourceSize.Width = popupWidth;
+                sourceSize.Height = popupHeight;
             } else {
                 // Every size change resets the destination, so its zoom is applied again on the
                 // next redraw.
                 if (destinationView != null) destinationView.Page = null;
                 if (destinationView != null && sourceView != null && sourceView.Display != null) {
                     ImGearZoomInfo zi = this.SourceView.Display.GetZoomInfo(this.SourceView);
-                    sourceSite.Width = (int) ((double) this.DestinationView.Bounds.Width / this.Zoom * zi.Horizontal.Value);
-                    sourceSite.Height = (int) ((double) this.DestinationView.Bounds.Height / this.Zoom * zi.Vertical.Value);
+                    sourceSize.Width = (int) ((double) this.DestinationView.Bounds.Width / this.Zoom * zi.Horizontal.Value);
+                    sourceSize.Height = (int) ((double) this.DestinationView.Bounds.Height / this.Zoom * zi.Vertical.Value);
                     // Truncation can give 0 for a small destination; the form is kept at least 1
                     // pixel.
-                    if (sourceSite.Width == 0) sourceSite.Width = 1;
-                    if (sourceSite.Height == 0) sourceSite.Height = 1;
+                    if (sourceSize.Width == 0) sourceSize.Width = 1;
+                    if (sourceSize.Height == 0) sourceSize.Height = 1;
                 } else {
-                    sourceSite.Width = 1;
-                    sourceSite.Height = 1;
+                    sourceSize.Width = 1;
+                    sourceSize.Height = 1;
                 }
             }
-            popupFormRect.X = popupCenter.X - sourceSite.Width/2;
-            popupFormRect.Width = sourceSite.Width;
-            popupFormRect.Y = popupCenter.Y - sourceSite.Height/2;
-            popupFormRect.Height = sourceSite.Height;
+            popupFormRect.X = popupCenter.X - sourceSize.Width/2;
+            popupFormRect.Width = sourceSize.Width;
+            popupFormRect.Y = popupCenter.Y - sourceSize.Height/2;
+            popupFormRect.Height = sourceSize.Height;
             // Only the left and top edges are kept at 0 or above; the right and bottom are not
             // limited.
             if (popupFormRect.X < 0) popupFormRect.X = 0;

@@ -47,11 +47,11 @@ namespace ImageGear.Windows.Forms
 		{
 			get
 			{
-				return nVerticalArrowIncerment;
+				return nVerticalArrowIncrement;
 			}
 			set
 			{
-				nVerticalArrowIncerment = value;
+				nVerticalArrowIncrement = value;
 			}
 		}
 
@@ -110,11 +110,11 @@ namespace ImageGear.Windows.Forms
 		/// <include file="doc-include\igPageView.xml" path="doc/public_method[@name='ImGearPageView.ProcessCmdKey(Message,Keys)']/*" />
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			bool bFlag = false;
+			bool bHandled = false;
 			// Without a display, every key goes to base processing.
 			if (WM_KEYDOWN == msg.Msg && null != Display)
 			{
-				bFlag = true;
+				bHandled = true;
 				ImGearScrollInfo pageScrollInfo;
 				// keyData includes modifiers, so Shift+Left or Ctrl+Down does not match these
 				// cases and falls to default.
@@ -144,7 +144,7 @@ namespace ImageGear.Windows.Forms
 					if (bBindArrowKeyScrolling)
 					{
 						pageScrollInfo = Display.GetScrollInfo(this);
-						pageScrollInfo.Vertical.Pos -= nVerticalArrowIncerment;
+						pageScrollInfo.Vertical.Pos -= nVerticalArrowIncrement;
 						Display.UpdateScrollFrom(this, pageScrollInfo);
 					}
 					break;
@@ -152,7 +152,7 @@ namespace ImageGear.Windows.Forms
 					if (bBindArrowKeyScrolling)
 					{
 						pageScrollInfo = Display.GetScrollInfo(this);
-						pageScrollInfo.Vertical.Pos += nVerticalArrowIncerment;
+						pageScrollInfo.Vertical.Pos += nVerticalArrowIncrement;
 						Display.UpdateScrollFrom(this, pageScrollInfo);
 					}
 					break;
@@ -166,7 +166,7 @@ namespace ImageGear.Windows.Forms
 						Display.UpdateScrollFrom(this, pageScrollInfo);
 					}
 					else
-						bFlag = false;
+						bHandled = false;
 					break;
 					case Keys.Prior:
 					if (null != NotifyPageUp)
@@ -176,19 +176,19 @@ namespace ImageGear.Windows.Forms
 						Display.UpdateScrollFrom(this, pageScrollInfo);
 					}
 					else
-						bFlag = false;
+						bHandled = false;
 					break;
 					default:
-					bFlag = false;
+					bHandled = false;
 					break;
 				}
 			}
-			if (bFlag)
+			if (bHandled)
 			{
 				// Handled keys refresh the display before returning true, so the scroll shows at
 				// once.
 				Update();
-				return bFlag;
+				return bHandled;
 			}
 			else
 				return base.ProcessCmdKey(ref msg, keyData);
@@ -267,7 +267,7 @@ namespace ImageGear.Windows.Forms
 		/// <summary>
 		/// Arrows scroll one unit by default, and arrow scrolling is off until enabled.
 		/// </summary>
-		private int nVerticalArrowIncerment = 1;
+		private int nVerticalArrowIncrement = 1;
 		private int nHorizontalArrowIncrement = 1;
 		private bool bBindArrowKeyScrolling = false;
 		private DelegatePageCalculate dNotifyPageUp = null;
@@ -390,11 +390,8 @@ namespace ImageGear.Windows.Forms
 					// control with 16-pixel bars, that is 16x16 at (184,134).
 					if (horzScrollBar.Visible && vertScrollBar.Visible)
 					{
-						Size sThis = this.Size;
 						Size vert = vertScrollBar.Size;
 						Size horz = horzScrollBar.Size;
-						int nHorzPadding = horz.Height;
-						int nVertPadding = vert.Width;
 						using (SolidBrush brush = new SolidBrush(this.BackColor))
 							e.Graphics.FillRectangle(brush, horz.Width, vert.Height, horz.Height, vert.Width);
 					}

@@ -89,13 +89,13 @@ namespace ImageGear.Windows.Forms
 					sourceView.MouseMove -= new MouseEventHandler(this.sourceView_MouseMove);
 					sourceView.MouseDown -= new MouseEventHandler(this.sourceView_MouseDown);
 					sourceView.MouseUp -= new MouseEventHandler(this.sourceView_MouseUp);
-					sourceView.Invalidated -= new System.Windows.Forms.InvalidateEventHandler(this.value_Invalidated);
+					sourceView.Invalidated -= new System.Windows.Forms.InvalidateEventHandler(this.sourceView_Invalidated);
 				}
 				if(value != null) {
 					value.MouseMove += new MouseEventHandler(this.sourceView_MouseMove);
 					value.MouseDown += new MouseEventHandler(this.sourceView_MouseDown);
 					value.MouseUp += new MouseEventHandler(this.sourceView_MouseUp);
-					value.Invalidated += new System.Windows.Forms.InvalidateEventHandler(this.value_Invalidated);
+					value.Invalidated += new System.Windows.Forms.InvalidateEventHandler(this.sourceView_Invalidated);
 				}
 			
 				sourceView = value;
@@ -105,7 +105,7 @@ namespace ImageGear.Windows.Forms
 		/// <summary>
 		/// Every repaint request on the source recomputes the frame shown in the destination.
 		/// </summary>
-		private void value_Invalidated(object sender, System.Windows.Forms.InvalidateEventArgs e)
+		private void sourceView_Invalidated(object sender, System.Windows.Forms.InvalidateEventArgs e)
 		{
 			RedrawDestination();
 		}
