@@ -17,8 +17,8 @@ namespace ImageGear.Windows.Forms
 		public static string GetINIFileName()
 		{
 			string strINIFileName = Assembly.GetExecutingAssembly().Location;
-			int iLastSlash = strINIFileName.LastIndexOf(".");
-			strINIFileName = strINIFileName.Remove(iLastSlash + 1, 3) + "ini";
+			int iLastDot = strINIFileName.LastIndexOf(".");
+			strINIFileName = strINIFileName.Remove(iLastDot + 1, 3) + "ini";
 			return strINIFileName;
 		}
 

@@ -193,8 +193,7 @@ namespace ImageGear.Windows.Forms
 			ImGearPixel	pixel	= m_ColorBook.Colors[index].GetColorValueCopy();
 			ImGearColorSpace cs = m_ColorBook.Colors[index].ColorSpace;
 			Color		rgb		= GetRGBColor(pixel, cs);
-			Color		txtColor= GetRGBColor(pixel, cs);
-			SolidBrush	brush	= new System.Drawing.SolidBrush(txtColor);
+			SolidBrush	brush	= new System.Drawing.SolidBrush(rgb);
 			e.Graphics.FillRectangle(brush, e.Bounds);
 			brush.Dispose();
 			Pen			pen		= System.Drawing.Pens.Black		;
@@ -261,9 +260,9 @@ namespace ImageGear.Windows.Forms
 		}	//GetRGBColor
 
         /// <summary>
-        /// The method Value gets values.
+        /// The method InverseLabF undoes the Lab f() function.
         /// </summary>
-		static double Value(double color) 
+		static double InverseLabF(double color) 
 		{
 			// Inverse of the Lab companding function: the cube is used above the threshold and the
 			// linear segment (slope 1/7.787) below it.
@@ -292,15 +291,15 @@ namespace ImageGear.Windows.Forms
 			double  A = ((pixel[1] - 128) << 8)/ 255.0										;
 			double  B = ((pixel[2] - 128) << 8)/ 255.0										;
 
-			double	vy = (L + 16.0) / 116.0												;
-			double	vz =  Value(vy); 
+			double	fY = (L + 16.0) / 116.0												;
+			double	Y =  InverseLabF(fY); 
 			// 0.951 and 1.089 scale by the D65 white point X and Z.
-			double  vx = Value(A / 500.0 + vy) * 0.951										;
-			double  vy2 = Value(vy - B / 200.0) * 1.089										;
+			double  X = InverseLabF(A / 500.0 + fY) * 0.951										;
+			double  Z = InverseLabF(fY - B / 200.0) * 1.089										;
 			                                                                                          
-			double	R = ( 3.063 * vx) - ( 1.393 * vz) - (0.476 * vy2)						;
-			double  G = (-0.969 * vx) + ( 1.876 * vz) + (0.042 * vy2)						;
-			double  B2 = ( 0.068 * vx) - ( 0.229 * vz) + (1.069 * vy2)						;
+			double	R = ( 3.063 * X) - ( 1.393 * Y) - (0.476 * Z)						;
+			double  G = (-0.969 * X) + ( 1.876 * Y) + (0.042 * Z)						;
+			double  B2 = ( 0.068 * X) - ( 0.229 * Y) + (1.069 * Z)						;
 	
 			// Adding 0.5 before the truncating Enclose rounds to the nearest byte.
 			byte	R1 = Enclose(255.0 * R + 0.5)											;	

@@ -538,10 +538,9 @@ namespace ImageGear.Windows.Forms
 
             ImGearPixel     pixel      = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[selectedIndex].GetColorValueCopy();
             ImGearColorSpace colorSpace = ImGearColorBooks.GetByIndex(comboBoxColorbook.SelectedIndex).Colors[selectedIndex].ColorSpace;
-            Color isaRGBColor = GetRGBColor(pixel, colorSpace);
+            Color rgbColor = GetRGBColor(pixel, colorSpace);
 
-            Color bkRGBColor = GetRGBColor(pixel, colorSpace);
-            SolidBrush backGroundBrush = new SolidBrush(bkRGBColor);
+            SolidBrush backGroundBrush = new SolidBrush(rgbColor);
             e.Graphics.FillRectangle(backGroundBrush, e.Bounds);
             backGroundBrush.Dispose();
             Pen myPen = System.Drawing.Pens.Black;
@@ -550,18 +549,18 @@ namespace ImageGear.Windows.Forms
             Brush Txt_Brush;
             // 382 is about half of 3*255. Lighter swatches get black text and darker ones white,
             // so the name stays readable on its own colour.
-            if(382 < (isaRGBColor.R+isaRGBColor.G+isaRGBColor.B))
+            if(382 < (rgbColor.R+rgbColor.G+rgbColor.B))
                 Txt_Brush = System.Drawing.Brushes.Black;
             else
                 Txt_Brush = System.Drawing.Brushes.White;
 
             string itemText = listBoxColors.Items[selectedIndex].ToString();
 
-            SizeF nStringLength = e.Graphics.MeasureString( itemText, this.listBoxColors.Font );
-            int nCenterTextPos = (int) nStringLength.Width;
+            SizeF textSize = e.Graphics.MeasureString( itemText, this.listBoxColors.Font );
+            int nTextWidth = (int) textSize.Width;
             // The text rectangle starts offset by half the spare width, so the measured string
             // sits horizontally centred in the item.
-            Rectangle recItemText = new Rectangle( e.Bounds.X + ( e.Bounds.Width - nCenterTextPos ) / 2, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height );
+            Rectangle recItemText = new Rectangle( e.Bounds.X + ( e.Bounds.Width - nTextWidth ) / 2, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height );
  
             Font drawFont = null;
 
@@ -590,7 +589,7 @@ namespace ImageGear.Windows.Forms
             return rgbColor;
         }
 
-        private static double Value( double color )
+        private static double InverseLabF( double color )
         {
             // Piecewise inverse of the Lab f() function: above the threshold the value is cubed,
             // below it the linear segment is undone. The constant is the f() value at the knee, so
@@ -615,22 +614,22 @@ namespace ImageGear.Windows.Forms
             a /= 255;
             b /= 255;
             
-            double fY  = ( l + 16 ) / 116;
-            double fY3 = Value( fY );
+            double fY = ( l + 16 ) / 116;
+            double Y  = InverseLabF( fY );
             // 0.951 and 1.089 scale X and Z by the white point before the matrix below turns them
             // into linear RGB.
-            double fX  = Value( a / 500.0 + fY ) * 0.951;
-            double fZ  = Value( fY - b / 200.0 ) * 1.089;
+            double X  = InverseLabF( a / 500.0 + fY ) * 0.951;
+            double Z  = InverseLabF( fY - b / 200.0 ) * 1.089;
 
-            double X = 3.063 * fX - 1.393 * fY3 - 0.476 * fZ;
-            double Y = -0.969 * fX + 1.876 * fY3 + 0.0420 * fZ;
-            double Z = 0.068 * fX - 0.229 * fY3 + 1.069 * fZ;
+            double R = 3.063 * X - 1.393 * Y - 0.476 * Z;
+            double G = -0.969 * X + 1.876 * Y + 0.0420 * Z;
+            double B = 0.068 * X - 0.229 * Y + 1.069 * Z;
 
             // The matrix result can fall outside 0..1. Enclose clamps to 0..255 after +0.5 rounds
             // to the nearest byte.
-            byte r = Enclose( 255 * X + 0.5 );
-            byte g = Enclose( 255 * Y + 0.5 );
-            byte bl = Enclose( 255 * Z + 0.5 );
+            byte r = Enclose( 255 * R + 0.5 );
+            byte g = Enclose( 255 * G + 0.5 );
+            byte bl = Enclose( 255 * B + 0.5 );
 
             return Color.FromArgb( r, g, bl );
         }
@@ -643,9 +642,9 @@ namespace ImageGear.Windows.Forms
             // Each channel is k scaled down by its ink. For example, C=255 and K=0 give
             // r=255-255*255/255=0, while C=0 gives r=255. The long cast keeps the product out of
             // uint wrap before the division.
-            byte r = Enclose( (uint) k - (long) pixel[0] * (uint) k / 255 );
-            byte g = Enclose( (uint) k - (long) pixel[1] * (uint) k / 255 );
-            byte b = Enclose( (uint) k - (long) pixel[2] * (uint) k / 255 );
+            byte r = Enclose( k - (long) pixel[0] * k / 255 );
+            byte g = Enclose( k - (long) pixel[1] * k / 255 );
+            byte b = Enclose( k - (long) pixel[2] * k / 255 );
 
             return Color.FromArgb( r, g, b );
         }
