@@ -274,8 +274,7 @@ namespace ImageGear.Windows.Forms
 			ImageGear.Display.ImGearAliasModes am = 
 				(ImageGear.Display.ImGearAliasModes)method.SelectedItem;
 
-			int thr = threshold.Value;
-			imGearPageView.Display.AntiAliasing.Threshold = thr;
+			imGearPageView.Display.AntiAliasing.Threshold = threshold.Value;
 			imGearPageView.Display.AntiAliasing.Method = am;
 			imGearPageView.Update();
 		}

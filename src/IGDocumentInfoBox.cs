@@ -335,7 +335,7 @@ namespace ImageGear.Windows.Forms
 					pageBitDepth.Text = dib.BitDepth.ToString();
 					// Only the colour space type bits are kept, so the enum name prints; the alpha
 					// and extra flags are appended separately.
-					pageColorSpace.Text = ((ImageGear.Core.ImGearColorSpaceIDs)(dib.ColorSpace.Value & ImageGear.Core.ImGearColorSpaceIDs.ColorSpaceTypeMask)).ToString();
+					pageColorSpace.Text = (dib.ColorSpace.Value & ImageGear.Core.ImGearColorSpaceIDs.ColorSpaceTypeMask).ToString();
 					if( dib.ColorSpace.ContainsAlpha ) 	pageColorSpace.Text += "+Alpha";
 					if( dib.ColorSpace.ContainsExtra ) 	pageColorSpace.Text += "+Extra";
 					pageChannelDepths.Text = IGConverter.ArrayToString( dib.ChannelDepths );

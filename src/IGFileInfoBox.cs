@@ -622,10 +622,10 @@ namespace ImageGear.Windows.Forms
 			// The 128-byte header and the tag count have to be there before anything is read.
 			if (ProfileData.Length < 132)
 				return "Error reading profile.";
-			uint headerSize = IGConverter.ToUInt32(ProfileData, (int)offset, IGByteOrder.BigEndian);
+			uint profileSize = IGConverter.ToUInt32(ProfileData, (int)offset, IGByteOrder.BigEndian);
 			offset += 4;
 			// The first four bytes hold the declared profile size, which must not exceed the data.
-			if (ProfileData.Length < headerSize)
+			if (ProfileData.Length < profileSize)
 				return "Error reading profile.";
 			offset += 4; //Skip past CMM type signature
 			offset += 4; //Skip past profile version

@@ -254,14 +254,14 @@ namespace ImageGear.Windows.Forms {
         /// </summary>
         private void FillControls() {
 
-            string nametofind = typeof(ImGearNativeDataTypes).Name;
+            string typeName = typeof(ImGearNativeDataTypes).Name;
             foreach (ImGearNativeDataTypes nativeType in System.Enum.GetValues(typeof(ImGearNativeDataTypes))) {
-                valueNativeTypes.Items.Add(nametofind + "." + nativeType.ToString());
+                valueNativeTypes.Items.Add(typeName + "." + nativeType.ToString());
             }
 
-            nametofind = typeof(ImGearDICOMValueRepresentations).Name;
+            typeName = typeof(ImGearDICOMValueRepresentations).Name;
             foreach (ImGearDICOMValueRepresentations vrType in System.Enum.GetValues(typeof(ImGearDICOMValueRepresentations))) {
-                valueNativeTypes.Items.Add(nametofind + "." + vrType.ToString());
+                valueNativeTypes.Items.Add(typeName + "." + vrType.ToString());
             }
 
             // With no child node, a single "<Empty>" node with no Tag is added and both group
@@ -350,14 +350,13 @@ namespace ImageGear.Windows.Forms {
                 string name = currentType.Substring(0, splitter);
                 string value = currentType.Substring(splitter + 1);
 
-                string extNameSpace = typeof(ImGearNativeDataTypes).Namespace.ToString();
+                string extNameSpace = typeof(ImGearNativeDataTypes).Namespace;
                 string extAssemblyName = typeof(ImGearNativeDataTypes).Assembly.ToString();
 
                 // Native data types
                 Type modifiedType = System.Type.GetType(extNameSpace + '.' + name + ',' + extAssemblyName);
                 if (null != modifiedType) {
-                    object newNativeType = System.ComponentModel.TypeDescriptor.GetConverter(modifiedType).ConvertFrom(value);
-                    leaf.NativeType = newNativeType;
+                    leaf.NativeType = System.ComponentModel.TypeDescriptor.GetConverter(modifiedType).ConvertFrom(value);
                 } else
                     leaf.NativeType = default(ImGearNativeDataTypes);
 

@@ -579,11 +579,11 @@ namespace ImageGear.Windows.Forms {
 				int channelsQty				 = page.DIB.ChannelCount;
 				// The tone curve takes the total exposure, the camera's baseline plus the user
 				// offset. For example, a baseline of 0.5 and a user value of -1 give -0.5.
-				ImGearLUT ghLUT = ImGearCameraRawProcessing.BuildToneLUT(channelDepth, this.Shadows, this.BaselineExposure + this.Exposure);
+				ImGearLUT toneLUT = ImGearCameraRawProcessing.BuildToneLUT(channelDepth, this.Shadows, this.BaselineExposure + this.Exposure);
 				ImGearLUT gammaLUT = ImGearCameraRawProcessing.BuildSRGBGammaLUT(channelDepth);
 				// The tone curve and the sRGB gamma curve are joined into one table, so each pixel
 				// is looked up once.
-				ImGearLUT lut	 = ghLUT.Concatenate(gammaLUT);
+				ImGearLUT lut	 = toneLUT.Concatenate(gammaLUT);
 				ImGearMultichannelLUT lutSet = new ImGearMultichannelLUT(channelsQty);
 				// This counts down from channelsQty - 1 to 0 and gives every channel the same
 				// table.

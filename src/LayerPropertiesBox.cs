@@ -68,7 +68,7 @@ namespace ImageGear.Windows.Forms
 				Graphics gr = this.CreateGraphics();
 				// Fits the image inside the preview box and keeps its aspect ratio. A 1000x500
 				// image in the 136x136 box scales by 0.136 to 136x68.
-				float scale = (float)Math.Min((float)previewBox.Width / imgLayer.Image.DIB.Width, (float)previewBox.Height / imgLayer.Image.DIB.Height);
+				float scale = Math.Min((float)previewBox.Width / imgLayer.Image.DIB.Width, (float)previewBox.Height / imgLayer.Image.DIB.Height);
 				int width = (int)(imgLayer.Image.DIB.Width * scale);
 				// A very thin image can round a side down to 0. A 5000x10 image gives a height of
 				// 0.27, so each side is held at a minimum of 1 pixel.
@@ -77,7 +77,7 @@ namespace ImageGear.Windows.Forms
 				int height = (int)(imgLayer.Image.DIB.Height * scale);
 				if(height < 1)
 					height = 1;
-				previewBox.Image = (Image)IGThumbnail.Create(imgLayer.Image, width, height, previewBox.BackColor, (int)gr.DpiX, (int)gr.DpiY);
+				previewBox.Image = IGThumbnail.Create(imgLayer.Image, width, height, previewBox.BackColor, (int)gr.DpiX, (int)gr.DpiY);
 				gr.Dispose();
 			}
 			else
@@ -307,8 +307,7 @@ namespace ImageGear.Windows.Forms
 					
 				imgLayer.Location = imgPoint;
 
-                // The slider maximum is 255, so the byte cast leaves the value unchanged.
-                imgLayer.Opacity = (int)(byte)trackOpacity.Value;
+                imgLayer.Opacity = trackOpacity.Value;
 			}
 			// Set the name
 			m_imgLayer.Name = txtName.Text;
@@ -322,7 +321,7 @@ namespace ImageGear.Windows.Forms
 		private void trackOpacity_ValueChanged(object sender, System.EventArgs e)
 		{
 			// Uses the same truncated 0..255 to percent mapping as the constructor.
-			int iCurrVal = (int)((trackOpacity.Value*100)/255);
+			int iCurrVal = (trackOpacity.Value*100)/255;
 			lblOpacity.Text = "Opacity " + iCurrVal.ToString() + "%";
 		}
 
