@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using ImageGear.Core;
-using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Formats.Pdf;
 using ImageGear.Formats.Dicom;
