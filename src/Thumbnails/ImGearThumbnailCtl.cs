@@ -6,8 +6,8 @@ using System.Windows.Forms;
 
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Pdf;
-using ImageGear.Formats.Dicom;
+using ImageGear.Formats.PDF;
+using ImageGear.Formats.DICOM;
 
 namespace ImageGear.Windows.Forms.Thumbnails
 {

@@ -175,9 +175,3 @@ namespace ImageGear.Formats.DICOM
 		AE, AS, AT, CS, DA, DS, DT, FL, FD, IS, LO, LT, OB, OF, OW, PN, SH, SL, SQ, SS, ST, TM, UI, UL, UN, US, UT,
 	}
 }
-
-namespace ImageGear.Formats.Dicom
-{
-	// Keeps the namespace in the assembly, so "using ImageGear.Formats.Dicom;" compiles.
-	internal static class NamespaceMarker { }
-}

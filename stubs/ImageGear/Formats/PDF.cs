@@ -41,9 +41,3 @@ namespace ImageGear.Formats.PDF
 		public ImGearPDFPreflightReport[] Records { get; private set; }
 	}
 }
-
-namespace ImageGear.Formats.Pdf
-{
-	// Keeps the namespace in the assembly, so "using ImageGear.Formats.Pdf;" compiles.
-	internal static class NamespaceMarker { }
-}
