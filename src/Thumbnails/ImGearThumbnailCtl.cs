@@ -843,10 +843,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					// We can't read unknown formats
 					if (detectedFormat != null && detectedFormat.ID != ImGearFormats.UNKNOWN)
 					{
-						ImGearLoadingSelection selection = new ImGearLoadingSelection(
+						return new ImGearLoadingSelection(
 							new ImGearLocalFile(fileName), detectedFormat.ID);
-
-						return selection;
 					}
 				}
 				return null;

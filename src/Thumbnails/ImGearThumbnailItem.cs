@@ -255,8 +255,7 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					// an InvalidCastException.
 					using (System.IO.FileStream stream = ((ImGearLocalFile)source.File).OpenToRead())
 					{
-						ImageGear.Core.ImGearPage result = ImageGear.Formats.ImGearFileFormats.LoadPage(stream, this.pageNumber);
-						return result;
+						return ImageGear.Formats.ImGearFileFormats.LoadPage(stream, this.pageNumber);
 					}
 				}
 				else
