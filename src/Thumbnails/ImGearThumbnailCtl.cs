@@ -1488,10 +1488,9 @@ namespace ImageGear.Windows.Forms.Thumbnails
 					// Two passes are made: the first sizes the array exactly, so fileNames holds
 					// no null slots for items without a source file.
 					int selCount = 0;
-					foreach(object itemObj in itemsToDrag)
+					foreach(ImGearThumbnailItem item in itemsToDrag)
 					{
-						ImGearThumbnailItem itemTmp = (ImGearThumbnailItem)itemObj;
-						if (itemTmp != null && itemTmp.Source != null && itemTmp.Source.File != null)			
+						if (item != null && item.Source != null && item.Source.File != null)			
 						{
 							selCount++;
 						}
@@ -1499,12 +1498,11 @@ namespace ImageGear.Windows.Forms.Thumbnails
 						
 					string[] fileNames = new string[selCount];
 					int j=0;
-					foreach(object itemObj in itemsToDrag)
+					foreach(ImGearThumbnailItem item in itemsToDrag)
 					{
-						ImGearThumbnailItem itemTmp = (ImGearThumbnailItem)itemObj;
-						if (itemTmp != null && itemTmp.Source != null && itemTmp.Source.File != null)	
+						if (item != null && item.Source != null && item.Source.File != null)	
 						{
-							fileNames[j++] = itemTmp.Source.File.Path;
+							fileNames[j++] = item.Source.File.Path;
 						}
 					}
 					// With no file-backed items, for example pages added through PageAppend or
