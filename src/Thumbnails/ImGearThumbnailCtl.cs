@@ -460,8 +460,8 @@ namespace ImageGear.Windows.Forms.Thumbnails
                     var newVal = value;
 					// Values are clamped to the range 1 to 50, for example 0.5 becomes 1 and 80
 					// becomes 50.
-					if (value < 1) newVal = 1;
-					if (value > 50) newVal = 50;
+					if (value < (int)ImGearWinForms.Constants.IG_THUMBCTL_ZOOM_MIN) newVal = (int)ImGearWinForms.Constants.IG_THUMBCTL_ZOOM_MIN;
+					if (value > (int)ImGearWinForms.Constants.IG_THUMBCTL_ZOOM_MAX) newVal = (int)ImGearWinForms.Constants.IG_THUMBCTL_ZOOM_MAX;
                     zoomFactor = newVal;
 				}
 			}
